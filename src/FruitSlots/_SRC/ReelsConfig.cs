@@ -1,0 +1,15 @@
+using ZalmeNo.Base;
+using ZalmeNo.Model;
+using ZalmeNo.Network;
+using UnityEngine;
+
+namespace FruitSlots._SRC
+{
+    [CreateAssetMenu(menuName = "EvleNor/FieldConfig", fileName = "FieldConfig")]
+    public class ReelsConfig : ScriptableObject
+    {
+        [SerializeField] public float rotationTime;
+        [SerializeField] public Sprite[] iconSprites;
+        [SerializeField] public AnimationCurve deceleration;
+    }
+}
