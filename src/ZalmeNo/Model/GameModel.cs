@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace ZalmeNo.Model
+{
+    public class GameModel : DynamicModel
+    {
+        public GameModel(Dictionary<string, object> values) : base(values)
+        {
+        }
+    }
+}
