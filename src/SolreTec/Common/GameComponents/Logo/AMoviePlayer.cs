@@ -1,6 +1,5 @@
 using ZalmeNo;
 using ZalmeNo.Base;
-using ZalmeNo.Base.Helpers;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -31,7 +31,7 @@ namespace SolreTec.Common.GameComponents.Logo
         [OnStart]
         private void StateThis()
         {
-            _videoPathFolder = Path.Combine(Application.persistentDataPath, VideoFolder);
+            _videoPathFolder = System.IO.Path.Combine(Application.persistentDataPath, VideoFolder);
             OnVideoUrlChanged();
         }
 
@@ -161,13 +161,13 @@ namespace SolreTec.Common.GameComponents.Logo
 
         private string GetVideoCachePath(string videoUrl)
         {
-            var name = Path.GetFileName(videoUrl.Split("/").Last().Split("=").Last());
-            var folder = Path.GetFullPath(_videoPathFolder);
-            var path = Path.GetFullPath(Path.Combine(folder, name));
-            var folderPrefix = folder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var name = System.IO.Path.GetFileName(videoUrl.Split("/").Last().Split("=").Last());
+            var folder = System.IO.Path.GetFullPath(_videoPathFolder);
+            var path = System.IO.Path.GetFullPath(System.IO.Path.Combine(folder, name));
+            var folderPrefix = folder.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
             if (!path.StartsWith(folderPrefix, StringComparison.Ordinal) && path != folder)
                 throw new ArgumentException($"Invalid video file name in url {videoUrl}");
-            return Path.Combine(_videoPathFolder, name);
+            return System.IO.Path.Combine(_videoPathFolder, name);
         }
     }
 }

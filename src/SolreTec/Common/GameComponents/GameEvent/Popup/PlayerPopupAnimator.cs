@@ -4,7 +4,6 @@ using ZalmeNo.Base;
 using ZalmeNo.Model;
 using ZalmeNo.Path;
 using ZalmeNo.Text;
-using ZalmeNo.Util;
 using UnityEngine;
 
 namespace SolreTec.Common.GameComponents.GameEvent.Popup

@@ -4,7 +4,6 @@ using ZalmeNo.Base;
 using ZalmeNo.Model;
 using ZalmeNo.Path;
 using ZalmeNo.Text;
-using ZalmeNo.Util;
 using Spine.Unity;
 using UnityEngine;
 

@@ -1,0 +1,10 @@
+namespace SolreTec.Common.GameComponents.Stats
+{
+    public enum BetStatus
+    {
+        CashIn,
+        CashOut,
+        Jackpot,
+        FinalBonus
+    }
+}
