@@ -291,7 +291,6 @@ namespace ZalmeNo.Internal
             _stream?.Dispose();
             _client?.Close();
             _client?.Dispose();
-            _thread?.Abort();
         }
     }
 }

@@ -9,7 +9,6 @@ using ZalmeNo.Internal.Proto.QuadaNia;
 using ZalmeNo.Model;
 using ZalmeNo.Tools;
 using UniRx;
-using UniRx.Toolkit;
 using UnityEngine;
 using SolreTec.Common.Internal.LocalServer;
 using UnityEngine.SceneManagement;
