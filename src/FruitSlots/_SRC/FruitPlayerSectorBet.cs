@@ -4,7 +4,6 @@ using FruitSlots._SRC.Sectors;
 using UnityEngine;
 using UnityEngine.UI;
 using ZalmeNo.Model;
-using ZalmeNo.Network;
 using ZalmeNo.Tools.Anims.VFX;
 using SolreTec.Common.Tools.Indexing;
 using SolreTec;

@@ -1,6 +1,5 @@
 using ZalmeNo.Base;
 using ZalmeNo.Model;
-using ZalmeNo.Network;
 using UnityEngine;
 
 namespace FruitSlots._SRC

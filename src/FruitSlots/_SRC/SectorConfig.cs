@@ -1,9 +1,6 @@
-using SolreTec.Common.Copy;
 using UnityEngine;
-using SRC.Scripts.Inputs;
 using ZalmeNo.Base;
 using ZalmeNo.Model;
-using ZalmeNo.Network;
 
 namespace FruitSlots._SRC
 {

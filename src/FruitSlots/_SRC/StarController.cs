@@ -1,7 +1,6 @@
 using SolreTec.Common.Tools.Pool;
 using ZalmeNo.Base;
 using ZalmeNo.Path;
-using ZalmeNo.Path.Easing;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -13,6 +12,7 @@ namespace FruitSlots._SRC
         private Vector3 _controlPoint;
         public Image circleImage;
         public TrailRenderer trailRenderer;
+        public float TimePlayAnim = 0.6f;
 
         public void ChangeActive(bool value)
         {
@@ -31,6 +31,16 @@ namespace FruitSlots._SRC
                     .Wait(0.7f)
                     .Action(() => gameObject.SetActive(false));
             }
+        }
+
+        public void Play(Vector3 from, Vector3 to)
+        {
+            ChangeActive(true);
+            var lift = Random.Range(0.2f, 0.5f) * (Mathf.Abs(to.x - from.x) + Mathf.Abs(to.y - from.y));
+            SetControlPoint(0.5f * (from + to) + new Vector3(0f, lift, 0f));
+            Path = CPath.Create()
+                .EasingLinear(TimePlayAnim, 0, 1, t => UpdatePosition(from, to, t))
+                .Action(() => ChangeActive(false));
         }
 
         public void UpdatePosition(Vector3 startPos, Vector3 controlPoint, Vector3 targetPos, float t)

@@ -1,12 +1,8 @@
-using FruitSlots._SRC.Bets;
 using FruitSlots._SRC.Data;
-using FruitSlots._SRC.Slot;
 using SolreTec.Common.Device;
 using ZalmeNo;
-using ZalmeNo.GlobalStates;
 using ZalmeNo.Model;
 using ZalmeNo.Path;
-using ZalmeNo.States.Players;
 using ZalmeNo.Utils;
 using System;
 using System.Linq;

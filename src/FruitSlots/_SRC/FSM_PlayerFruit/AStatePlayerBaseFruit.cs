@@ -8,7 +8,6 @@ using ZalmeNo;
 using ZalmeNo.FSM;
 using ZalmeNo.Internal.Proto.QuadaNia;
 using ZalmeNo.Model;
-using ZalmeNo.Settings;
 using ZalmeNo.Text;
 
 namespace FruitSlots._SRC.FSM_PlayerFruit

@@ -3,7 +3,6 @@ using System.Linq;
 using FruitSlots._SRC.Data;
 using ZalmeNo;
 using ZalmeNo.FSM;
-using ZalmeNo.Settings;
 
 namespace FruitSlots._SRC.FSM_PlayerFruit
 {

@@ -6,7 +6,6 @@ using SolreTec.Common.Device;
 using ZalmeNo;
 using ZalmeNo.FSM;
 using ZalmeNo.Model;
-using ZalmeNo.Settings;
 
 namespace FruitSlots._SRC.FSM_PlayerFruit
 {
@@ -46,7 +45,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
 
         [Bind]
         public void OnDeviceEvent(ECustomInputCode key, Boolean value) {
-            if (!CheckAvailableInput()) {
+            if (!CheckAvailableInput(100f)) {
                 return;
             }
 

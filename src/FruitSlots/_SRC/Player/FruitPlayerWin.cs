@@ -2,7 +2,6 @@ using FruitSlots._SRC.FSM_PlayerFruit;
 using SolreTec;
 using SolreTec.Common.Tools.Indexing;
 using ZalmeNo;
-using ZalmeNo.Game.Player.CPUView.CPUViews;
 using ZalmeNo.Model;
 using ZalmeNo.Path;
 using ZalmeNo.Tools;

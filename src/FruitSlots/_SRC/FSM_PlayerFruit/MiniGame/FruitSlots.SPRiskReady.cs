@@ -95,11 +95,11 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
                     ChangeBet(2);
                     break;
                 case (int) ERiskButtonType.Red:
-                    ActiveSectors = new (113);
+                    ActiveSectors = new() { 113 };
                     Ready(true);
                     break;
                 case (int) ERiskButtonType.Black:
-                    ActiveSectors = new (114);
+                    ActiveSectors = new() { 114 };
                     Ready(false);
                     break;
                 case (int) ERiskButtonType.BackToCurrentWin:

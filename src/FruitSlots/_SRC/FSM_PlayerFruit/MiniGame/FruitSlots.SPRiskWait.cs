@@ -26,7 +26,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
                     Bet = (ulong) Math.Clamp(this.Win, 0, this.BalanceReal),
                     PlaceId = (uint) this.PlayerIndex
                 }
-            },  playerIndex: PlayerIndex)
+            },  place: PlayerIndex)
                 .ObserveOnMainThread()
                 .Subscribe(res =>
                 {

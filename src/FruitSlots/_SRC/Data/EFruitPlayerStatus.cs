@@ -1,0 +1,12 @@
+namespace FruitSlots._SRC.Data
+{
+    public enum EFruitPlayerStatus
+    {
+        Unknown,
+        Ready,
+        Wait,
+        Play,
+        Win,
+        Lose
+    }
+}

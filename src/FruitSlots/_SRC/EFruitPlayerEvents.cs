@@ -1,0 +1,10 @@
+namespace FruitSlots._SRC
+{
+    public enum EFruitPlayerEvents
+    {
+        ShowTooltip,
+        ClickSector,
+        DoubleTargetValue,
+        SetDoubleValue
+    }
+}

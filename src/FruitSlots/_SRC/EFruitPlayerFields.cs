@@ -1,0 +1,12 @@
+namespace FruitSlots._SRC
+{
+    public enum EFruitPlayerFields
+    {
+        PlayerStatus,
+        RiskGameActive,
+        SelectSector,
+        ActiveSectors,
+        Win,
+        PlayerBets
+    }
+}

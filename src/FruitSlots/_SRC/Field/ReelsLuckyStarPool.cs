@@ -1,0 +1,8 @@
+using SolreTec.Common.Tools.Pool;
+
+namespace FruitSlots._SRC.Field
+{
+    public class ReelsLuckyStarPool : APool<StarController>
+    {
+    }
+}
