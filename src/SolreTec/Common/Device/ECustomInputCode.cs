@@ -9,7 +9,8 @@ namespace SolreTec.Common.Device
         ScrollMoveDown,
         Button,
         Submit,
-        VerticalUp,
-        VerticalDown
+        // the risk game's names of the scroll controls
+        VerticalUp = ScrollMoveUp,
+        VerticalDown = ScrollMoveDown
     }
 }

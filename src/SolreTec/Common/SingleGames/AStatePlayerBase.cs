@@ -42,7 +42,7 @@ namespace SolreTec.Common.SingleGames
                 var presses = Model.Get<Dictionary<ECustomInputCode, LongPress>>(Field(nameof(LongPresses)));
                 if (presses == null)
                 {
-                    presses = Enum.GetValues<ECustomInputCode>().ToDictionary(code => code, code => new LongPress());
+                    presses = Enum.GetValues<ECustomInputCode>().Distinct().ToDictionary(code => code, code => new LongPress());
                     Model.Set(Field(nameof(LongPresses)), presses);
                 }
 
