@@ -40,6 +40,7 @@ namespace SolreTec
             public EGameType GameType { get; set; }
             public Dictionary<UrlType, ServerDataConnection> Servers { get; set; }
             public int HttpPort { get; set; }
+            public string VideoUrl { get; set; }
             public int RoundSeconds { get; set; }
             public long StartBalance { get; set; }
         }
@@ -53,6 +54,7 @@ namespace SolreTec
         public static string Version => Data.Version;
         public static bool ForceDebugDisable { get; set; }
         public static int HttpPort => Data.HttpPort;
+        public static string VideoUrl => Data.VideoUrl;
         public static int RoundSeconds => Data.RoundSeconds;
         public static long StartBalance => Data.StartBalance;
     }

@@ -26,7 +26,7 @@ namespace SolreTec.Common.GameComponents.Logo
         private string _lastVideoDownloadUrl;
         private bool _processingDownload = false;
 
-        private string VideoUrl { get => Model.GetString(nameof(VideoUrl), "http://203.0.113.10:8002/fruit_slot/banner?banner_id=1.mp4"); }
+        private string VideoUrl { get => Model.GetString(nameof(VideoUrl), Cfg.VideoUrl); }
 
         [OnStart]
         private void StateThis()
