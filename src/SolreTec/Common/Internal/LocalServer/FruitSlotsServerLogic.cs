@@ -152,8 +152,9 @@ namespace SolreTec.Common.Internal.LocalServer
         {
             if (_current == null)
             {
-                _prev = new PFruitSlotState();
-                _current = new PFruitSlotState { Id = 1, NextTime = nowMs + _roundMs, CurrentTime = nowMs };
+                // round ids start at 1: the client takes a last shown id of 0 for "none shown yet"
+                _prev = new PFruitSlotState { Id = 1 };
+                _current = new PFruitSlotState { Id = 2, NextTime = nowMs + _roundMs, CurrentTime = nowMs };
             }
         }
 
