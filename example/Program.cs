@@ -1,0 +1,102 @@
+// Does the host's part: what Unity does when it loads the FruitSlots scene, then its frame loop, on the Unity stand-in.
+// Typed lines press the players' buttons: "<player> <key>" (key: an ECustomInputCode name) or "<player> <key> hold <seconds>";
+// other lines go to the game server stand-in as operator/cash desk commands (cashin 1 500, jackpot 2 1000, restart ...); "quit" ends.
+// Once a second it prints what the screen shows. --local plays with GameClient's debug logic server instead of the server stand-in.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using FruitSlotsServer;
+using log4net;
+using log4net.Core;
+using log4net.Repository.Hierarchy;
+using SolreTec;
+using SolreTec.Common.Device;
+using UnityEngine;
+
+namespace FruitSlots.Example
+{
+    public static class Program
+    {
+        private const float InputPace = 0.3f; // the game takes a button at most every 200 ms
+
+        public static void Main(string[] args)
+        {
+            var log = (Hierarchy)LogManager.GetRepository(typeof(Program).Assembly);
+            log4net.Config.BasicConfigurator.Configure(log);
+            log.Root.Level = Level.Info;
+
+            bool local = args.Contains("--local");
+            GameServer server = null;
+            if (!local)
+            {
+                server = new GameServer(Cfg.ServerConnectionConfig[UrlType.Local].PortTcp, Cfg.HttpPort, Cfg.RoundSeconds * 1000L, Cfg.StartBalance);
+                server.Start();
+            }
+
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                    lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            Scene scene = Scene.Load(local);
+            var clock = Stopwatch.StartNew();
+            float nextInput = 0, nextPrint = 1;
+            while (!lines.IsCompleted)
+            {
+                FrameLoop.Step((float)clock.Elapsed.TotalSeconds - Time.time);
+                if (Time.time >= nextInput && lines.TryTake(out string line))
+                {
+                    nextInput = Time.time + InputPace;
+                    if (line.Trim() == "quit")
+                        break;
+                    Input(scene, server, line);
+                }
+
+                if (Time.time >= nextPrint)
+                {
+                    nextPrint += 1;
+                    Print(scene);
+                }
+
+                Thread.Sleep(20);
+            }
+
+            UnityEngine.Object.Destroy(scene.Root);
+            FrameLoop.Step(0);
+            server?.Dispose();
+        }
+
+        private static void Input(Scene scene, GameServer server, string line)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length >= 2 && int.TryParse(words[0], out int player) && player >= 1 && player <= scene.Players.Length
+                && Enum.TryParse(words[1], true, out ECustomInputCode key))
+            {
+                float hold = words.Length == 4 && words[2] == "hold" ? float.Parse(words[3]) : 0;
+                scene.Players[player - 1].Buttons.Press(key, hold);
+            }
+            else if (server == null || !server.Command(line))
+            {
+                Console.WriteLine($"? {line}");
+            }
+        }
+
+        private static void Print(Scene scene)
+        {
+            Console.WriteLine($"[{Time.time,6:0.0}s] {ZalmeNo.Settings.Fsm?.CurrentStateName} timer {scene.Timer.text}"
+                + $" jackpots {string.Join(", ", scene.Jackpots.Where(j => j.gameObject.activeSelf).Select(j => j.text))}");
+            for (int i = 0; i < scene.Players.Length; i++)
+            {
+                PlayerView p = scene.Players[i];
+                Console.WriteLine($"  P{i + 1} balance {p.Balance.text} | win {p.Win.text} | {p.TotalBet.text} | {p.Start.text} | {p.Tooltip.text} | {p.Status}"
+                    + (p.Error.gameObject.activeInHierarchy ? $" | {p.Error.text}" : ""));
+            }
+        }
+    }
+}
