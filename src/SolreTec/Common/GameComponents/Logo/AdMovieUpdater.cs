@@ -54,7 +54,10 @@ namespace SolreTec.Common.GameComponents.Logo
             else
             {
                 if (File.Exists(GetVideoCachePath(VideoUrl)))
+                {
+                    SetVideo(GetVideoCachePath(VideoUrl)); // a fresh cached banner plays; the size check then replaces a changed one
                     CheckSizeAndDownload(VideoUrl);
+                }
                 else
                 {
                     _lastVideoDownloadUrl = VideoUrl;
