@@ -1,0 +1,278 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using FruitSlots._SRC;
+using FruitSlots._SRC.Data;
+using FruitSlots._SRC.Field;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ZalmeNo;
+using ZalmeNo.Tools;
+using ZalmeNo.Tools.Anims.VFX;
+using Key = SolreTec.Common.Device.ECustomInputCode;
+
+namespace FruitSlots.Tests
+{
+    // Issue 6: the round as the main FSM plays it, and a player's bets and round, through the scene and its buttons.
+    // Server sectors (reel = 23 - sector): 9 is Cherry x3, 0 is Triple, 14 is lucky.
+    public class GameFlowTests
+    {
+        private static string Main => Settings.Fsm.CurrentStateName;
+
+        // The scene loaded and in Ready; its reel art dressed so that a lit reel and the win frame show.
+        private static TestHost ReadyHost()
+        {
+            var host = new TestHost();
+            host.Load();
+            DressReels(host);
+            Assert.True(TestHost.StepUntil(() => Main == "Ready" && host.PlayerState(1) == "Ready", 5));
+            Thread.Sleep(210); // the input states ignore presses for 100 ms of the wall clock after they are made; the stepped clock outruns it
+            return host;
+        }
+
+        // The scene has no art: a lit reel gets some highlight colour, a won one the win frame.
+        private static void DressReels(TestHost host)
+        {
+            var config = (SectorConfig)typeof(ReelSector).GetField("_config", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Reel(host, 0));
+            config.Set("HighlightSectorColor", Color.white).Set("WinFrame", Sprite.Create(null, default, default));
+        }
+
+        private static T Find<T>(TestHost host, string name) where T : Component =>
+            host.Scene.Root.GetComponentsInChildren<T>(true).First(c => c.name == name);
+
+        private static T PlayerPart<T>(TestHost host, string name) where T : Component =>
+            host.Scene.Players[0].Buttons.transform.parent.GetComponentsInChildren<T>(true).First(c => c.name == name);
+
+        private static ReelSector Reel(TestHost host, int index) => Find<ReelSector>(host, "ReelSector" + index);
+
+        private static bool Lit(TestHost host, int index) => Reel(host, index).GetComponentsInChildren<Image>(true).First(i => i.name == "Background").color.a > 0;
+
+        private static int[] WonReels(TestHost host) => Enumerable.Range(0, 24)
+            .Where(i => Reel(host, i).GetComponentsInChildren<Image>(true).First(im => im.name == "Frame").sprite != null).ToArray();
+
+        private static bool AnyLit(TestHost host) => Enumerable.Range(0, 24).Any(i => Lit(host, i));
+
+        private static int Bet(EFruitsType fruit) =>
+            Settings.Model.Get<Dictionary<EFruitsType, int>>("P1PlayerBets")?.GetValueOrDefault(fruit) ?? 0;
+
+        private static long Balance => Settings.Model.GetLong("P1BalanceReal");
+
+        private static bool Shown(TestHost host, string anim) => PlayerPart<AxAnim>(host, anim).IsPlaying;
+
+        // Cherry x1 placed from Ready: FirstButton bets on the (first-commit) unselected sector, i.e. Cherry; Down selects Start.
+        private static void BetOneCherryAndStart(TestHost host)
+        {
+            host.Press(1, Key.FirstButton);
+            host.Press(1, Key.ScrollMoveDown);
+            Assert.Equal(102, Settings.Model.GetInt("P1SelectSector"));
+            host.Press(1, Key.FirstButton);
+        }
+
+        [Fact]
+        public void MainFsm_PlaysARound_InitReadyPlayStartPlayStopWinReady()
+        {
+            using var host = new TestHost();
+            host.Load();
+            Image bar = Find<Image>(host, "LoadingBar");
+            TestHost.Step(0.1f);
+            Assert.Equal("Init", Main);
+            Assert.InRange(bar.fillAmount, 0f, 0.5f);
+            Assert.True(TestHost.StepUntil(() => Main == "Ready", 3));
+            Assert.Equal(10, Settings.Model.GetInt("BetCost")); // from the server's info
+            Assert.True(Time.time >= 1f, "Ready before the 1 s loading screen ended");
+            Assert.Equal(1f, bar.fillAmount);
+
+            DressReels(host);
+            Assert.NotEqual("", host.Scene.Timer.text); // Ready counts down to the spin
+            var statuses = new List<EFruitGameStatus> { EFruitGameStatus.Bet };
+            Settings.Model.EventManager.AddAction<EFruitGameStatus>(Constants.OnChanged("GameStatus"), statuses.Add);
+
+            TestHost.ScriptRandom(14, 2, 9, 0); // lucky landing (reel 9), two extras: sectors 9 and 0 (reels 14, 23)
+            Assert.True(TestHost.StepUntil(() => Main != "Ready", 20, 0.1f));
+            Assert.True(Time.time >= 19.9f, "the spin started before the round's 20 s");
+            TestHost.Step(0.05f);
+            Assert.True(AnyLit(host), "no reel lights while spinning");
+            Assert.Empty(WonReels(host));
+
+            var stars = host.Scene.Root.GetComponentsInChildren<StarController>(true);
+            bool starFlew = false;
+            Assert.True(TestHost.StepUntil(() => (starFlew |= stars.Any(s => s.gameObject.activeSelf)) && Main == "Win", 10));
+            Assert.True(starFlew, "no star flew to the extra sectors");
+            Assert.Equal(new[] { 9, 14, 23 }, WonReels(host));
+
+            Assert.True(TestHost.StepUntil(() => Main == "Ready", 5, 0.1f));
+            Assert.Empty(WonReels(host));
+            Assert.Equal(new[] { EFruitGameStatus.Bet, EFruitGameStatus.PlayStart, EFruitGameStatus.PlayStop, EFruitGameStatus.Win, EFruitGameStatus.Bet },
+                statuses);
+        }
+
+        [Fact]
+        public void MainFsm_AfterTenQuietSecondsOfReady_FieldIdles()
+        {
+            using var host = ReadyHost();
+            var clock = Stopwatch.StartNew(); // the idle wait is on the wall clock
+            while (!Settings.Model.GetBool("FieldIdleActive") && clock.ElapsedMilliseconds < 12000)
+            {
+                Thread.Sleep(100);
+                FrameLoop.Step(0.05f);
+            }
+
+            Assert.True(Settings.Model.GetBool("FieldIdleActive"));
+            Assert.InRange(clock.ElapsedMilliseconds, 9500, 12000);
+            Assert.Equal("Ready", Main);
+            TestHost.Step(0.3f);
+            Assert.True(AnyLit(host), "the idle animation lights no reel");
+            Assert.True(TestHost.StepUntil(() => Main != "Ready", 20, 0.1f));
+            Assert.False(Settings.Model.GetBool("FieldIdleActive"), "the field still idles after Ready");
+        }
+
+        [Fact]
+        public void Player_BetsAndPlays_WinStateThenReadyHilo()
+        {
+            using var host = ReadyHost();
+            TestHost.ScriptRandom(9); // Cherry x3
+            host.Press(1, Key.FirstButton);
+            host.Press(1, Key.FirstButton);
+            host.Press(1, Key.SecondButton);
+            Assert.Equal(1, Bet(EFruitsType.Cherry));
+            Assert.Equal("01", PlayerPart<FruitPlayerSectorBet>(host, "Sector1").GetComponentsInChildren<TMPro.TMP_Text>(true).First(t => t.name == "Count").text);
+            Assert.Equal("Start (1)", host.Scene.Players[0].Start.text);
+
+            host.Press(1, Key.ScrollMoveDown);
+            Assert.Equal(102, Settings.Model.GetInt("P1SelectSector"));
+            Assert.True(Shown(host, "Sector102Selector"));
+            host.Press(1, Key.FirstButton);
+            Assert.Equal("WaitBet", host.PlayerState(1));
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WaitGameOrCancel", 1));
+            Assert.Equal(9990, Balance);
+            Assert.True(TestHost.StepUntil(() => host.Scene.Players[0].Status == "Wait", 1));
+
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Play", 20, 0.1f));
+            Assert.Contains(Main, new[] { "PlayStart", "PlayStop" }); // the spin has started
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WinState", 10));
+            Assert.Equal("Win", Main);
+            Assert.Equal(10020, Balance); // 9990 + 1 bet x 3 x 10
+            Assert.True(TestHost.StepUntil(() => host.Scene.Players[0].Status == "Win", 1));
+
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) != "WinState", 8, 0.1f));
+            Assert.Equal("ReadyHilo", host.PlayerState(1));
+            Assert.Equal("Ready", Main);
+            Assert.Equal(30, Settings.Model.GetLong("P1Win"));
+        }
+
+        [Fact]
+        public void Player_BetDuringWin_WaitsNextRound_LoseStateThenReady()
+        {
+            using var host = ReadyHost();
+            TestHost.ScriptRandom(9, 0); // round 1 any; round 2 lands on Triple: the Cherry bet loses
+            Assert.True(TestHost.StepUntil(() => Main == "Win", 25, 0.1f));
+            BetOneCherryAndStart(host);
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WaitNextRound", 1));
+            Assert.Equal("Win", Main);
+            Assert.Equal(9990, Balance);
+            Assert.False(Settings.Model.GetBool("P1PlayerIsReady"));
+
+            Assert.True(TestHost.StepUntil(() => Main == "Ready", 5, 0.1f));
+            TestHost.Step(0.05f);
+            Assert.Equal("WaitGameOrCancel", host.PlayerState(1));
+            Assert.True(Settings.Model.GetBool("P1PlayerIsReady"));
+
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Play", 20, 0.1f));
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "LoseState", 10));
+            Assert.True(TestHost.StepUntil(() => host.Scene.Players[0].Status == "Lose", 1));
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) != "LoseState", 6, 0.1f));
+            Assert.Equal("Ready", host.PlayerState(1));
+            Assert.Equal("Ready", Main);
+            Assert.Equal(9990, Balance);
+        }
+
+        [Fact]
+        public void Player_CancelsWhileWaiting_BetRefunded()
+        {
+            using var host = ReadyHost();
+            BetOneCherryAndStart(host);
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WaitGameOrCancel", 1));
+            Assert.Equal(9990, Balance);
+
+            host.Press(1, Key.Button);
+            Assert.Equal("WaitCancelBet", host.PlayerState(1));
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Ready", 1));
+            Assert.Equal(10000, Balance);
+            Assert.Equal("Ready", Main);
+        }
+
+        [Fact]
+        public void Player_TooLittleBalance_ShowsBalanceErrorAndReturns()
+        {
+            using var host = ReadyHost();
+            Settings.Model.Set("P1BalanceReal", 5L); // less than one bet (10)
+            host.Press(1, Key.FirstButton);
+            Assert.Equal("Error", host.PlayerState(1));
+            Assert.Equal("Not enough balance", Settings.Model.GetString("P1Error"));
+            Assert.Equal("Not enough balance", host.Scene.Players[0].Error.text);
+            Assert.True(Shown(host, "ErrorPopup"));
+            Assert.Equal(0, Bet(EFruitsType.Cherry));
+
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Ready", 2));
+            Assert.False(Shown(host, "ErrorPopup"));
+        }
+
+        [Fact]
+        public void Rule_BetLimits_AtMost99PerFruit_TakingAwayStopsAt0_ClearEmpties()
+        {
+            using var host = ReadyHost();
+            host.Press(1, Key.SecondButton);
+            Assert.Equal(0, Bet(EFruitsType.Cherry));
+            Assert.Equal(0, Settings.Model.GetInt("P1TotalBetCount"));
+
+            Settings.Model.Set("P1PlayerBets", new Dictionary<EFruitsType, int> { [EFruitsType.Cherry] = 98 });
+            host.Press(1, Key.FirstButton);
+            host.Press(1, Key.FirstButton);
+            Assert.Equal(99, Bet(EFruitsType.Cherry));
+            Assert.Equal(99, Settings.Model.GetInt("P1TotalBetCount"));
+            Assert.Equal("Ready", host.PlayerState(1));
+
+            host.Press(1, Key.ScrollMoveDown); // Start
+            host.Press(1, Key.ScrollMoveUp); // Clear
+            Assert.Equal(101, Settings.Model.GetInt("P1SelectSector"));
+            host.Press(1, Key.FirstButton);
+            Assert.Equal(0, Bet(EFruitsType.Cherry));
+            Assert.Equal(0, Settings.Model.GetInt("P1TotalBetCount"));
+        }
+
+        [Fact]
+        public void Rule_HoldingFirstButton_AddsOneBetEachCheckAfter400ms()
+        {
+            using var host = ReadyHost();
+            var clock = Stopwatch.StartNew(); // the press times are on the wall clock
+            host.Scene.Players[0].Buttons.Press(Key.FirstButton, 60); // held (released after a minute of the clock)
+            var counts = new List<(long ms, int bets)>();
+            while (Bet(EFruitsType.Cherry) < 2 && clock.ElapsedMilliseconds < 1500)
+            {
+                Thread.Sleep(50);
+                FrameLoop.Step(0.05f);
+                counts.Add((clock.ElapsedMilliseconds, Bet(EFruitsType.Cherry)));
+            }
+
+            Assert.Equal(2, Bet(EFruitsType.Cherry));
+            Assert.True(counts.First(c => c.bets > 0).ms >= 400, "a held button added a bet before 400 ms");
+            Assert.All(counts.Zip(counts.Skip(1)), p => Assert.InRange(p.Second.bets - p.First.bets, 0, 1));
+        }
+
+        [Fact]
+        public void Rule_ScrollWrapsAroundTheSelectableSectors()
+        {
+            using var host = ReadyHost();
+            host.Press(1, Key.ScrollMoveUp); // before the first bet sector: the last (8, Bar)
+            Assert.Equal(8, Settings.Model.GetInt("P1SelectSector"));
+            Assert.True(Shown(host, "Sector8Selector"));
+            host.Press(1, Key.ScrollMoveDown); // past the last: the first (1, Cherry)
+            Assert.Equal(1, Settings.Model.GetInt("P1SelectSector"));
+            Assert.True(Shown(host, "Sector1Selector"));
+            Assert.False(Shown(host, "Sector8Selector"));
+        }
+    }
+}
