@@ -62,11 +62,11 @@ namespace FruitSlots.Tests
 
         private static bool Shown(TestHost host, string anim) => PlayerPart<AxAnim>(host, anim).IsPlaying;
 
-        // Cherry x1 placed from Ready: FirstButton bets on the (first-commit) unselected sector, i.e. Cherry; Down selects Start.
+        // Cherry x1 placed from Ready: FirstButton bets on the selected sector 1, Cherry; Up selects Start (before it: 101, 102).
         private static void BetOneCherryAndStart(TestHost host)
         {
             host.Press(1, Key.FirstButton);
-            host.Press(1, Key.ScrollMoveDown);
+            host.Press(1, Key.ScrollMoveUp);
             Assert.Equal(102, Settings.Model.GetInt("P1SelectSector"));
             host.Press(1, Key.FirstButton);
         }
@@ -141,7 +141,7 @@ namespace FruitSlots.Tests
             Assert.Equal("01", PlayerPart<FruitPlayerSectorBet>(host, "Sector1").GetComponentsInChildren<TMPro.TMP_Text>(true).First(t => t.name == "Count").text);
             Assert.Equal("Start (1)", host.Scene.Players[0].Start.text);
 
-            host.Press(1, Key.ScrollMoveDown);
+            host.Press(1, Key.ScrollMoveUp);
             Assert.Equal(102, Settings.Model.GetInt("P1SelectSector"));
             Assert.True(Shown(host, "Sector102Selector"));
             host.Press(1, Key.FirstButton);
@@ -187,6 +187,7 @@ namespace FruitSlots.Tests
             Assert.Equal("Ready", host.PlayerState(1));
             Assert.Equal("Ready", Main);
             Assert.Equal(9990, Balance);
+            Assert.Equal(102, Settings.Model.GetInt("P1SelectSector")); // the kept bet: back on Start, not on the cancel button
         }
 
         [Fact]
@@ -235,7 +236,7 @@ namespace FruitSlots.Tests
             Assert.Equal(99, Settings.Model.GetInt("P1TotalBetCount"));
             Assert.Equal("Ready", host.PlayerState(1));
 
-            host.Press(1, Key.ScrollMoveDown); // Start
+            host.Press(1, Key.ScrollMoveUp); // Start
             host.Press(1, Key.ScrollMoveUp); // Clear
             Assert.Equal(101, Settings.Model.GetInt("P1SelectSector"));
             host.Press(1, Key.FirstButton);

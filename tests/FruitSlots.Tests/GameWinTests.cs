@@ -46,11 +46,11 @@ namespace FruitSlots.Tests
                 .GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
         }
 
-        // Player 1 bets one on Cherry (the first press, with no sector selected) and presses Start (102, one scroll down).
+        // Player 1 bets one on Cherry (the selected sector 1) and presses Start (102, one scroll up).
         private static void BetCherryAndStart(TestHost host)
         {
             host.Press(1, Key.FirstButton);
-            host.Press(1, Key.ScrollMoveDown);
+            host.Press(1, Key.ScrollMoveUp);
             host.Press(1, Key.FirstButton);
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WaitGameOrCancel", 2, 0.1f), host.PlayerState(1));
         }
@@ -217,7 +217,7 @@ namespace FruitSlots.Tests
             host.Press(1, Key.FirstButton);
             Assert.Equal("Start (2)", view.Start.text);
             Assert.Equal("Total bet: 2", view.TotalBet.text);
-            host.Press(1, Key.ScrollMoveDown);
+            host.Press(1, Key.ScrollMoveUp);
             Assert.True(Obj(host, "Sector102Selector").activeSelf);
             Assert.True(Obj(host, "Sector102Active").activeSelf);
             Assert.False(Obj(host, "WaitPlateAnim").activeSelf);

@@ -34,10 +34,10 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
 
             UpdateSectors();
             if (LastSelectSectorCache > 0) {
-                SelectBySector(LastSelectSectorCache, CurrentSelectIndex);
+                SelectBySector(LastSelectSectorCache, CurrentSelectIndex, true);
                 LastSelectSectorCache = 0;
             } else {
-                SelectBySector(PlayerBets.Sum(b => b.Value) > 0 ? 102 : 1, 0);
+                SelectBySector(PlayerBets.Sum(b => b.Value) > 0 ? 102 : 1, 0, true);
             }
 
             CheckStateBets();

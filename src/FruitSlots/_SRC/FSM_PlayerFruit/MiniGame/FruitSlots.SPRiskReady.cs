@@ -23,7 +23,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
             ResetStartValues();
             Model.Set(this.Field(nameof(RiskGameActive)), true);
             UpdateSectors();
-            SelectBySector((int) ERiskButtonType.BackToCurrentWin);
+            SelectBySector((int) ERiskButtonType.BackToCurrentWin, hard: true);
         }
 
         [Exit]
