@@ -172,7 +172,7 @@ namespace FruitSlots.Example
             main.Set("index", index).Set("device", view.Buttons)
                 .Set("winTarget", Add<RectTransform>(p, "WinTarget"))
                 .Set("_tooltipsList", tooltips);
-            view.Tooltip = (TMP_Text)tooltip.GetType().GetField("formulaText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tooltip);
+            view.Tooltip = tooltip.GetComponentsInChildren<TMP_Text>(true).First(t => t.name == "Formula");
 
             var player = Add<FruitPlayer>(p, "FruitPlayer");
             var error = Anim(p, "ErrorPopup");

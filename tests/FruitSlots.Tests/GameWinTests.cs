@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using FruitSlots._SRC.FSM_PlayerFruit;
 using FruitSlots.Example;
-using SolreTec.Common.Internal.Client;
-using SolreTec.Common.Internal.LocalServer;
 using UnityEngine;
 using ZalmeNo.Internal.Proto.QuadaNia;
 using Xunit;
@@ -237,10 +234,7 @@ namespace FruitSlots.Tests
         // The server takes money from the place, as the cash desk does, and pushes it.
         private static void CashOut(uint place, long cents)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            var client = (GameTcpClientLocal)typeof(GameClient).GetField("_gameTcpClient", flags).GetValue(GameClient.Instance);
-            var logic = (FruitSlotsServerLogic)client.GetType().GetField("_logic", flags).GetValue(client);
-            client.OnReceiveEvent(logic.CashOut(place, cents));
+            TestHost.LocalServer.OnReceiveEvent(TestHost.Logic.CashOut(place, cents));
         }
     }
 }

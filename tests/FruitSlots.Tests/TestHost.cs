@@ -9,6 +9,7 @@ using FruitSlots._SRC.FSM_PlayerFruit;
 using FruitSlots.Example;
 using SolreTec.Common.Device;
 using SolreTec.Common.Internal.Client;
+using SolreTec.Common.Internal.LocalServer;
 using UnityEngine;
 using Xunit;
 using ZalmeNo;
@@ -80,13 +81,17 @@ namespace FruitSlots.Tests
             return Scene.Root.GetComponentsInChildren<FruitsPlayerMain>(true).First(p => p.Index == player).Fsm.CurrentStateName;
         }
 
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        // GameClient's debug logic server and its round logic.
+        public static GameTcpClientLocal LocalServer => (GameTcpClientLocal)typeof(GameClient).GetField("_gameTcpClient", Private).GetValue(GameClient.Instance);
+
+        public static FruitSlotsServerLogic Logic => (FruitSlotsServerLogic)typeof(GameTcpClientLocal).GetField("_logic", Private).GetValue(LocalServer);
+
         // The local logic server's dice, scripted: each Next(...) takes the next value (landing sector, lucky extras, double game: 1 wins).
         public static void ScriptRandom(params int[] values)
         {
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            object client = typeof(GameClient).GetField("_gameTcpClient", flags).GetValue(GameClient.Instance);
-            object logic = client.GetType().GetField("_logic", flags).GetValue(client);
-            logic.GetType().GetField("_random", flags).SetValue(logic, new ScriptedRandom(values));
+            typeof(FruitSlotsServerLogic).GetField("_random", Private).SetValue(Logic, new ScriptedRandom(values));
         }
 
         private class ScriptedRandom : System.Random
