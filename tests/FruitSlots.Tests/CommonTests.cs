@@ -5,15 +5,15 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using FruitSlots._SRC;
 using FruitSlots.Example;
 using SolreTec;
 using SolreTec.Common.Device;
 using SolreTec.Common.GameComponents;
+using SolreTec.Common.GameComponents.Colors;
 using SolreTec.Common.GameComponents.GameEvent.Popup;
 using SolreTec.Common.GameComponents.Logo;
 using SolreTec.Common.Internal.Client;
-using SolreTec.Common.SingleGames;
-using SolreTec.SingleGameCommon.Players;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -21,9 +21,10 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 using ZalmeNo;
-using ZalmeNo.FSM;
+using ZalmeNo.Game;
+using ZalmeNo.Games.Common.Tools;
 using ZalmeNo.Internal.Proto.QuadaNia;
-using ZalmeNo.Model;
+using ZalmeNo.Tools.Anims;
 using Object = UnityEngine.Object;
 
 namespace FruitSlots.Tests
@@ -42,135 +43,6 @@ namespace FruitSlots.Tests
             var root = new GameObject("Root");
             root.SetActive(false);
             return root.transform;
-        }
-
-        [State("Init")]
-        private class TestInit : SInit
-        {
-            public int Requests;
-            public bool Ready;
-
-            public override void RequestGameInfo() => Requests++;
-            public override bool CheckGameReady() => Ready;
-            public void Fail() => InfoRequested = false;
-            public void Apply() => InfoApplied = true;
-        }
-
-        [State("Ready")]
-        private class MainReady : AMainState
-        {
-        }
-
-        [Fact]
-        public void InitAsksForInfoUntilAppliedThenEntersReady()
-        {
-            using var host = new TestHost();
-            var init = new TestInit { Ready = true };
-            var fsm = new FSM();
-            fsm.Add(init);
-            fsm.Add(new MainReady());
-            fsm.Start("Init");
-            string Tick()
-            {
-                fsm.Update(0.125f);
-                return $"{fsm.CurrentStateName} {init.Requests}";
-            }
-
-            Assert.Equal("Init 1", Tick());
-            Assert.Equal("Init 1", Tick());
-            init.Fail();
-            Assert.Equal("Init 2", Tick());
-            init.Ready = false;
-            init.Apply();
-            Assert.Equal("Init 2", Tick());
-            init.Ready = true;
-            Assert.Equal("Ready 2", Tick());
-
-            // entering Init again asks again
-            fsm.Change("Init");
-            Assert.Equal("Init 3", Tick());
-        }
-
-        [State("Idle")]
-        private class Idle : AStatePlayerBase
-        {
-            public readonly List<string> Seen = new List<string>();
-
-            public Idle(int index) : base(index)
-            {
-            }
-
-            [Bind]
-            private void OnDeviceEvent(ECustomInputCode key, bool pressed) => Seen.Add($"{key} {pressed}");
-
-            public LongPress Button(ECustomInputCode key) => LongPresses[key];
-            public bool Check(long amount, string back) => CheckAvailableBalance(amount, errorBackState: back);
-        }
-
-        [State("Error")]
-        private class Error : AMainState
-        {
-        }
-
-        private class Player : PlayerMain
-        {
-            public Idle State;
-
-            protected override FSM CreatePlayerFsm(int playerIndex)
-            {
-                var fsm = new FSM();
-                fsm.Add(State = new Idle(playerIndex));
-                fsm.Add(new Error());
-                fsm.Start("Idle");
-                return fsm;
-            }
-        }
-
-        private static (Player, PlayerButtons) NewPlayer()
-        {
-            Transform root = InactiveRoot();
-            var player = Add<Player>(root, "Player1");
-            var buttons = Add<PlayerButtons>(player, "Buttons");
-            player.Set("index", 1).Set("device", buttons);
-            root.gameObject.SetActive(true);
-            FrameLoop.Step(0.05f);
-            return (player, buttons);
-        }
-
-        [Fact]
-        public void DevicePressReachesThePlayerStateAndAHeldButtonIsALongPress()
-        {
-            using var host = new TestHost();
-            var (player, buttons) = NewPlayer();
-
-            buttons.Press(ECustomInputCode.FirstButton, 1f);
-            LongPress press = player.State.Button(ECustomInputCode.FirstButton);
-            Assert.Equal(new[] { "FirstButton True" }, player.State.Seen);
-            Assert.False(press.CheckPressTime(400));
-
-            TestHost.StepUntil(() => false, 0.45f, 0.05f, 50);
-            Assert.True(press.CheckPressTime(400));
-            TestHost.Step(0.6f);
-            Assert.Equal(new[] { "FirstButton True", "FirstButton False" }, player.State.Seen);
-            Assert.False(press.IsPressed);
-        }
-
-        [Fact]
-        public void BalanceCheckRefusesMoreThanTheBalanceAndGoesToErrorWithTheBackState()
-        {
-            using var host = new TestHost();
-            var (player, _) = NewPlayer();
-            // the player keeps P1Balance = server balance + client offset
-            Settings.Model.Set("P1BalanceReal", 700L);
-            Settings.Model.Set("P1BalanceOffset", -200L);
-
-            Assert.True(player.State.Check(500, "WaitBet"));
-            Assert.Equal("Idle", player.Fsm.CurrentStateName);
-
-            Assert.False(player.State.Check(501, "WaitBet"));
-            Assert.Equal("Error", player.Fsm.CurrentStateName);
-            Assert.Equal("WaitBet", Settings.Model.GetString("NextErrorState"));
-            Assert.Equal("Not enough balance", Settings.Model.GetString("P1Error"));
         }
 
         private static PGameEvent Cash(long amount, uint place = 1) => new PGameEvent { Balance = new PGameEventBalance { Place = place, Amount = amount } };
@@ -222,6 +94,68 @@ namespace FruitSlots.Tests
             }, shown);
         }
 
+        // The scene's small parts: a frame blinks `count` times then hides; the scale and colour modules reach their targets on the
+        // stepped clock; the player collections answer by player index (players 1-5 have a colour each, any other index None's).
+        [Fact]
+        public void FrameBlinksModulesReachTheirTargetsAndCollectionsAnswerByPlayer()
+        {
+            using var host = new TestHost();
+            Transform root = InactiveRoot();
+            var frame = Add<PlayerFrame>(root, "Frame");
+            frame.frame = frame.gameObject.AddComponent<Image>();
+            var scale = Add<ScaleModule>(root, "Scale");
+            Image plain = Add<Image>(root, "Plain"), split = Add<Image>(root, "Split");
+            plain.gameObject.AddComponent<ColorSetterGraphic>();
+            split.gameObject.AddComponent<ColorSetterGraphic>();
+            var plainModule = plain.gameObject.AddComponent<ColorModule>();
+            var splitModule = split.gameObject.AddComponent<ColorWithAlphaSeparateModule>();
+            root.gameObject.SetActive(true);
+            FrameLoop.Step(0.05f);
+
+            var red = new Color(1, 0, 0, 1);
+            frame.Show();
+            scale.ScaleTo(0.5f, new Vector3(2, 2, 2));
+            plainModule.SetColor(0.5f, red);
+            splitModule.SetColor(0.5f, red);
+            splitModule.SetAlpha(0.5f, 0.25f, EasingTools.GetEasingFunc(EEasingType.Linear), createNewPath: false);
+            int blinks = 0;
+            for (int i = 0; i < 20; i++)
+            {
+                bool shown = frame.frame.enabled;
+                FrameLoop.Step(0.05f);
+                blinks += !shown && frame.frame.enabled ? 1 : 0;
+            }
+
+            Assert.Equal((3, false), (blinks, frame.frame.enabled));
+            Assert.Equal(new Vector3(2, 2, 2), scale.transform.localScale);
+            Assert.Equal(red, plain.color);
+            Assert.Equal(new Color(1, 0, 0, 0.25f), split.color);
+
+            var device = Add<PlayerButtons>(root, "Device");
+            device.PlayerIndex = 1;
+            var green = new Color(0, 1, 0, 1);
+            var colors = ScriptableObject.CreateInstance<PlayerColorCollection>().Set("_items", new List<PlayerColorData<Color>>
+            {
+                new(EPlayerColor.Red, red), new(EPlayerColor.Green, green), new(EPlayerColor.None, Color.clear)
+            });
+            Assert.Equal(new[] { red, green, Color.white, Color.clear }, new[] { colors.GetColor(device), colors.GetColor(2), colors.GetColor(3), colors.GetColor(9) });
+
+            Sprite sprite = Sprite.Create(null, default, default);
+            var sprites = ScriptableObject.CreateInstance<PlayerColorSpriteCollection>().Set("_items", new List<PlayerColorData<Sprite>> { new(EPlayerColor.Blue, sprite) });
+            Assert.Same(sprite, sprites.GetSprite(3));
+            Assert.Null(sprites.GetSprite(device));
+            var spriteSets = ScriptableObject.CreateInstance<PlayerSpritesCollection>().Set("_items", new List<PlayerColorData<Sprite[]>> { new(EPlayerColor.Purple, new[] { sprite }) });
+            Assert.Same(sprite, Assert.Single(spriteSets.GetSprite(5)));
+
+            Material yellow = new Material(), none = new Material();
+            var materials = ScriptableObject.CreateInstance<PlayerColorMaterialCollection>().Set("_items", new List<PlayerColorData<Material>>
+            {
+                new(EPlayerColor.Yellow, yellow), new(EPlayerColor.None, none)
+            });
+            Assert.Same(yellow, materials.GetMaterial(4));
+            Assert.Same(none, materials.GetMaterial(device)); // player 1 has none: None's
+        }
+
         // A local HTTP server: serves bytes by path and query, counts GETs and HEADs.
         private sealed class Server : IDisposable
         {
@@ -261,12 +195,7 @@ namespace FruitSlots.Tests
             return path;
         }
 
-        // The file is whole once it can be read (the download holds it open).
-        private static bool Holds(string path, byte[] bytes)
-        {
-            try { return File.ReadAllBytes(path).SequenceEqual(bytes); }
-            catch (IOException) { return false; }
-        }
+        private static bool Holds(string path, byte[] bytes) => File.ReadAllBytes(path).SequenceEqual(bytes);
 
         [Fact]
         public void BannerDownloadsAnOutdatedOrChangedCacheAndPlaysAFreshOne()
@@ -284,17 +213,20 @@ namespace FruitSlots.Tests
             Add<AdMovieUpdater>(root, "AdMovieUpdater").Set("_moviePlayers",
                 new List<AMoviePlayer> { banner.gameObject.AddComponent<MoviePlayer>().Set("videoPlayer", banner) });
             root.gameObject.SetActive(true);
-            Assert.True(TestHost.StepUntil(() => Holds(old, video) && banner.url == old, 30, 0.05f, 5));
+            TestHost.WaitFor(() => banner.url == old, "no banner"); // played once downloaded
+            Assert.True(Holds(old, video));
             Assert.Equal(1, server.Gets);
             Assert.True(banner.isPlaying);
 
             Settings.Model.Set("VideoUrl", server.Url + "banner?banner_id=2.mp4");
-            Assert.True(TestHost.StepUntil(() => Holds(changed, video) && banner.url == changed, 30, 0.05f, 5));
+            Assert.Equal(changed, banner.url); // the cached one plays at once; the size check then finds it changed
+            banner.Stop();
+            TestHost.WaitFor(() => banner.isPlaying, "no changed banner"); // played again once downloaded
+            Assert.True(Holds(changed, video));
             Assert.Equal(2, server.Gets);
-            TestHost.StepUntil(() => false, 0.25f, 0.05f, 5); // the download ends (a change during one is ignored)
 
             Settings.Model.Set("VideoUrl", server.Url + "banner?banner_id=3.mp4");
-            Assert.True(TestHost.StepUntil(() => server.Heads == 2, 30, 0.05f, 5));
+            TestHost.WaitFor(() => server.Heads == 2, "no size check");
             TestHost.StepUntil(() => server.Gets > 2, 0.5f, 0.05f, 5);
             Assert.Equal(2, server.Gets);
             Assert.Equal(fresh, banner.url);
@@ -315,7 +247,7 @@ namespace FruitSlots.Tests
             Add<LogoUpdater>(root, "LogoUpdater").logoImages.Add(logo.Set("image", image));
             root.gameObject.SetActive(true);
 
-            Assert.True(TestHost.StepUntil(() => image.sprite != null, 30, 0.05f, 5));
+            TestHost.WaitFor(() => image.sprite != null, "no logo");
             Assert.Equal((1, true), (image.sprite.texture.width, image.enabled));
 
             Settings.Model.Set("LogoUrl", "");

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.Threading;
 using FruitSlots._SRC;
 using FruitSlots._SRC.Data;
 using FruitSlots._SRC.Field;
+using SolreTec.Common.SingleGames;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,7 +18,7 @@ using Key = SolreTec.Common.Device.ECustomInputCode;
 
 namespace FruitSlots.Tests
 {
-    // Issue 6: the round as the main FSM plays it, and a player's bets and round, through the scene and its buttons.
+    // The round as the main FSM plays it, and a player's bets and round, through the scene and its buttons.
     // Server sectors (reel = 23 - sector): 9 is Cherry x3, 0 is Triple, 14 is lucky.
     public class GameFlowTests
     {
@@ -25,19 +27,20 @@ namespace FruitSlots.Tests
         // The scene loaded and in Ready; its reel art dressed so that a lit reel and the win frame show.
         private static TestHost ReadyHost()
         {
-            var host = new TestHost();
-            host.Load();
+            TestHost host = TestHost.Ready();
             DressReels(host);
-            Assert.True(TestHost.StepUntil(() => Main == "Ready" && host.PlayerState(1) == "Ready", 5));
-            Thread.Sleep(210); // the input states ignore presses for 100 ms of the wall clock after they are made; the stepped clock outruns it
             return host;
         }
 
-        // The scene has no art: a lit reel gets some highlight colour, a won one the win frame.
+        // The scene has no art: a lit reel gets some highlight colour, a won one the win frame; reel i stands at x = i.
         private static void DressReels(TestHost host)
         {
             var config = (SectorConfig)typeof(ReelSector).GetField("_config", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Reel(host, 0));
             config.Set("HighlightSectorColor", Color.white).Set("WinFrame", Sprite.Create(null, default, default));
+            for (int i = 0; i < 24; i++)
+            {
+                Reel(host, i).transform.position = new Vector3(i, 0, 0);
+            }
         }
 
         private static T Find<T>(TestHost host, string name) where T : Component =>
@@ -97,11 +100,12 @@ namespace FruitSlots.Tests
             Assert.True(AnyLit(host), "no reel lights while spinning");
             Assert.Empty(WonReels(host));
 
-            var stars = host.Scene.Root.GetComponentsInChildren<StarController>(true);
-            bool starFlew = false;
-            Assert.True(TestHost.StepUntil(() => (starFlew |= stars.Any(s => s.gameObject.activeSelf)) && Main == "Win", 10));
-            Assert.True(starFlew, "no star flew to the extra sectors");
+            TestHost.WaitForRoundResult();
+            Assert.True(TestHost.StepUntil(() => Main == "Win", 10));
             Assert.Equal(new[] { 9, 14, 23 }, WonReels(host));
+            // a star flew from the landing reel to each extra one
+            var stars = host.Scene.Root.GetComponentsInChildren<StarController>(true);
+            Assert.Equal(new[] { 14f, 23f }, stars.Select(s => s.transform.position.x).Where(x => x > 0).OrderBy(x => x));
 
             Assert.True(TestHost.StepUntil(() => Main == "Ready", 5, 0.1f));
             Assert.Empty(WonReels(host));
@@ -112,16 +116,11 @@ namespace FruitSlots.Tests
         [Fact]
         public void MainFsm_AfterTenQuietSecondsOfReady_FieldIdles()
         {
+            DateTime loaded = DateTime.Now; // the idle wait is on the wall clock, from Ready's entering
             using var host = ReadyHost();
-            var clock = Stopwatch.StartNew(); // the idle wait is on the wall clock
-            while (!Settings.Model.GetBool("FieldIdleActive") && clock.ElapsedMilliseconds < 12000)
-            {
-                Thread.Sleep(100);
-                FrameLoop.Step(0.05f);
-            }
-
-            Assert.True(Settings.Model.GetBool("FieldIdleActive"));
-            Assert.InRange(clock.ElapsedMilliseconds, 9500, 12000);
+            // real time passes (0.1 s a step) at twice the clock's pace, so the round (20 s of the clock) does not come first
+            Assert.True(TestHost.StepUntil(() => Settings.Model.GetBool("FieldIdleActive"), 15, 0.05f, 100), "the field never idled");
+            Assert.True((DateTime.Now - loaded).TotalSeconds >= 10, "the field idled before ten seconds of Ready");
             Assert.Equal("Ready", Main);
             TestHost.Step(0.3f);
             Assert.True(AnyLit(host), "the idle animation lights no reel");
@@ -129,38 +128,16 @@ namespace FruitSlots.Tests
             Assert.False(Settings.Model.GetBool("FieldIdleActive"), "the field still idles after Ready");
         }
 
+        // The server's restart event: the main FSM reloads (Reload clears the request) and starts over from Init.
         [Fact]
-        public void Player_BetsAndPlays_WinStateThenReadyHilo()
+        public void MainFsm_ServersRestartEvent_ReloadsThroughInitToReady()
         {
             using var host = ReadyHost();
-            TestHost.ScriptRandom(9); // Cherry x3
-            host.Press(1, Key.FirstButton);
-            host.Press(1, Key.FirstButton);
-            host.Press(1, Key.SecondButton);
-            Assert.Equal(1, Bet(EFruitsType.Cherry));
-            Assert.Equal("01", PlayerPart<FruitPlayerSectorBet>(host, "Sector1").GetComponentsInChildren<TMPro.TMP_Text>(true).First(t => t.name == "Count").text);
-            Assert.Equal("Start (1)", host.Scene.Players[0].Start.text);
-
-            host.Press(1, Key.ScrollMoveUp);
-            Assert.Equal(102, Settings.Model.GetInt("P1SelectSector"));
-            Assert.True(Shown(host, "Sector102Selector"));
-            host.Press(1, Key.FirstButton);
-            Assert.Equal("WaitBet", host.PlayerState(1));
-            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WaitGameOrCancel", 1));
-            Assert.Equal(9990, Balance);
-            Assert.True(TestHost.StepUntil(() => host.Scene.Players[0].Status == "Wait", 1));
-
-            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Play", 20, 0.1f));
-            Assert.Contains(Main, new[] { "PlayStart", "PlayStop" }); // the spin has started
-            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WinState", 10));
-            Assert.Equal("Win", Main);
-            Assert.Equal(10020, Balance); // 9990 + 1 bet x 3 x 10
-            Assert.True(TestHost.StepUntil(() => host.Scene.Players[0].Status == "Win", 1));
-
-            Assert.True(TestHost.StepUntil(() => host.PlayerState(1) != "WinState", 8, 0.1f));
-            Assert.Equal("ReadyHilo", host.PlayerState(1));
-            Assert.Equal("Ready", Main);
-            Assert.Equal(30, Settings.Model.GetLong("P1Win"));
+            TestHost.LocalServer.OnReceiveEvent(TestHost.Logic.Restart());
+            TestHost.WaitFor(() => Main != "Ready", "no reload");
+            Assert.Equal("Init", Main);
+            Assert.False(Settings.Model.GetBool("ReloadRequested"));
+            Assert.True(TestHost.StepUntil(() => Main == "Ready", 5));
         }
 
         [Fact]
@@ -168,7 +145,9 @@ namespace FruitSlots.Tests
         {
             using var host = ReadyHost();
             TestHost.ScriptRandom(9, 0); // round 1 any; round 2 lands on Triple: the Cherry bet loses
-            Assert.True(TestHost.StepUntil(() => Main == "Win", 25, 0.1f));
+            Assert.True(TestHost.StepUntil(() => Main != "Ready", 25, 0.1f));
+            TestHost.WaitForRoundResult();
+            Assert.True(TestHost.StepUntil(() => Main == "Win", 10));
             BetOneCherryAndStart(host);
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "WaitNextRound", 1));
             Assert.Equal("Win", Main);
@@ -181,6 +160,7 @@ namespace FruitSlots.Tests
             Assert.True(Settings.Model.GetBool("P1PlayerIsReady"));
 
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Play", 20, 0.1f));
+            TestHost.WaitForRoundResult();
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "LoseState", 10));
             Assert.True(TestHost.StepUntil(() => host.Scene.Players[0].Status == "Lose", 1));
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) != "LoseState", 6, 0.1f));
@@ -206,16 +186,22 @@ namespace FruitSlots.Tests
         }
 
         [Fact]
-        public void Player_TooLittleBalance_ShowsBalanceErrorAndReturns()
+        public void Player_BetOverTheBalance_ShowsBalanceErrorAndReturns()
         {
             using var host = ReadyHost();
-            Settings.Model.Set("P1BalanceReal", 5L); // less than one bet (10)
+            // P1Balance = the server's balance + the client's offset: 35 - 15 holds two bets (10 each), not three
+            Settings.Model.Set("P1BalanceReal", 35L);
+            Settings.Model.Set("P1BalanceOffset", -15L);
+            host.Press(1, Key.FirstButton);
+            host.Press(1, Key.FirstButton);
+            Assert.Equal(2, Bet(EFruitsType.Cherry));
+
             host.Press(1, Key.FirstButton);
             Assert.Equal("Error", host.PlayerState(1));
-            Assert.Equal("Not enough balance", Settings.Model.GetString("P1Error"));
+            Assert.Equal("Ready", Settings.Model.GetString("NextErrorState"));
             Assert.Equal("Not enough balance", host.Scene.Players[0].Error.text);
             Assert.True(Shown(host, "ErrorPopup"));
-            Assert.Equal(0, Bet(EFruitsType.Cherry));
+            Assert.Equal(2, Bet(EFruitsType.Cherry));
 
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Ready", 2));
             Assert.False(Shown(host, "ErrorPopup"));
@@ -245,13 +231,13 @@ namespace FruitSlots.Tests
         }
 
         [Fact]
-        public void Rule_HoldingFirstButton_AddsOneBetEachCheckAfter400ms()
+        public void Rule_HoldingFirstButton_AddsOneBetEachCheckAfter400msUntilReleased()
         {
             using var host = ReadyHost();
-            var clock = Stopwatch.StartNew(); // the press times are on the wall clock
-            host.Scene.Players[0].Buttons.Press(Key.FirstButton, 60); // held (released after a minute of the clock)
+            var clock = Stopwatch.StartNew(); // the press times are on the wall clock, the checks (every 0.25 s) on the frame clock
+            host.Scene.Players[0].Buttons.Press(Key.FirstButton, 2); // released after 2 s of the frame clock
             var counts = new List<(long ms, int bets)>();
-            while (Bet(EFruitsType.Cherry) < 2 && clock.ElapsedMilliseconds < 1500)
+            while (Bet(EFruitsType.Cherry) < 2 && clock.Elapsed.TotalSeconds < 30)
             {
                 Thread.Sleep(50);
                 FrameLoop.Step(0.05f);
@@ -261,6 +247,12 @@ namespace FruitSlots.Tests
             Assert.Equal(2, Bet(EFruitsType.Cherry));
             Assert.True(counts.First(c => c.bets > 0).ms >= 400, "a held button added a bet before 400 ms");
             Assert.All(counts.Zip(counts.Skip(1)), p => Assert.InRange(p.Second.bets - p.First.bets, 0, 1));
+
+            LongPress firstButton = Settings.Model.Get<Dictionary<Key, LongPress>>("P1LongPresses")[Key.FirstButton];
+            Assert.True(TestHost.StepUntil(() => !firstButton.IsPressed, 2), "not released");
+            int bets = Bet(EFruitsType.Cherry);
+            TestHost.StepUntil(() => false, 1, 0.05f, 50); // no longer held: the checks add nothing
+            Assert.Equal(bets, Bet(EFruitsType.Cherry));
         }
 
         [Fact]

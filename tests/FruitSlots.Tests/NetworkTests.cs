@@ -56,17 +56,17 @@ namespace FruitSlots.Tests
 
         private static void Connect()
         {
-            Assert.True(TestHost.StepUntil(() => GameClient.Instance.Connected, 5, 0.05f, 10), "not connected");
+            TestHost.WaitFor(() => GameClient.Instance.Connected, "not connected");
         }
 
-        // Subscribes and steps the clock (with real sleeps for the network threads) until the answer or the error.
-        private static (PClientResponse Res, Exception Error) Await(IObservable<PClientResponse> request, float seconds = 10)
+        // Subscribes and waits for the answer or the error.
+        private static (PClientResponse Res, Exception Error) Await(IObservable<PClientResponse> request)
         {
             PClientResponse res = null;
             Exception error = null;
             using (request.Subscribe(r => res = r, e => error = e))
             {
-                Assert.True(TestHost.StepUntil(() => res != null || error != null, seconds, 0.05f, 10), "no answer");
+                TestHost.WaitFor(() => res != null || error != null, "no answer");
             }
 
             return (res, error);
@@ -75,6 +75,29 @@ namespace FruitSlots.Tests
         private static IObservable<PClientResponse> Info()
         {
             return GameClient.Instance.Request(new PFruitSlotGameRequest { Info = new PFruitSlotInfo() });
+        }
+
+        // The main FSM's Init asks for the game's info until it is answered: its first request goes out while no server listens
+        // (lost, it times out), then a server starts.
+        [Fact]
+        public void InitAsksForInfoUntilAServerAnswersThenEntersReady()
+        {
+            using var host = new TestHost();
+            int port = TestHost.FreePort(), configured = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
+            Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = port;
+            try
+            {
+                host.Load(localServer: false);
+                TestHost.StepUntil(() => false, 0.5f, 0.05f, 10);
+                Assert.Equal("Init", Settings.Fsm.CurrentStateName);
+                using GameServer server = StartServer(port);
+                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "Ready", "not ready");
+                Assert.Equal(10, Settings.Model.GetInt("BetCost"));
+            }
+            finally
+            {
+                Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = configured;
+            }
         }
 
         [Fact]
@@ -220,7 +243,7 @@ namespace FruitSlots.Tests
 
                 server.Dispose();
                 // the reader does not see the close: the first request goes into the dead connection and times out, the next one's send fails
-                Assert.IsType<TcpException>(Await(Info(), 30).Error);
+                Assert.IsType<TcpException>(Await(Info()).Error);
                 Assert.IsType<DisconnectException>(Await(Info()).Error);
                 Assert.False(GameClient.Instance.Connected);
 

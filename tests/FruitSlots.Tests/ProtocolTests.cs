@@ -1,4 +1,5 @@
 using Google.Protobuf;
+using Google.Protobuf.Reflection;
 using ZalmeNo.Internal.Proto.QuadaNia;
 using Xunit;
 
@@ -7,7 +8,7 @@ namespace FruitSlots.Tests
     public class ProtocolTests
     {
         [Fact]
-        public void FruitBetRequestSurvivesSerialisation()
+        public void FruitBetRequestSurvivesSerialisationAndEveryDescriptorBuilds()
         {
             var request = new PClientRequest
             {
@@ -16,20 +17,12 @@ namespace FruitSlots.Tests
             };
             request.FruitSlots.PlaceBet.Places.Add(new PFruitSlotBetPlace { BetCount = 3, Symbol = 4 });
 
-            var bytes = request.ToByteArray();
-            var back = PClientRequest.Parser.ParseFrom(bytes);
+            var back = PClientRequest.Parser.ParseFrom(request.ToByteArray());
 
-            Assert.Equal(bytes, back.ToByteArray());
+            Assert.Equal(request, back);
+            // ToString builds the descriptors of every file the request's file imports, the tree's own message at its place among them
             Assert.Contains("\"betCount\": 3", back.ToString());
-        }
-
-        [Fact]
-        public void TreeMessageIsTheFruitSlotsFileMessage()
-        {
-            // the first commit's message class stands at its place in the generated file's descriptor
-            Assert.Equal("PFruitSlotEventFinalBonus", PFruitSlotEventFinalBonus.Descriptor.Name);
-            Assert.Equal("cubegames_fruit_slots.proto", PFruitSlotEventFinalBonus.Descriptor.File.Name);
-            Assert.Contains("\"amount\": \"5\"", new PFruitSlotEventFinalBonus { Place = 1, Amount = 5 }.ToString());
+            Assert.Same(PFruitSlotEventFinalBonus.Descriptor, PFruitSlotBet.Descriptor.File.FindTypeByName<MessageDescriptor>("PFruitSlotEventFinalBonus"));
         }
     }
 }

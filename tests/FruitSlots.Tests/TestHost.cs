@@ -13,6 +13,7 @@ using SolreTec.Common.Internal.LocalServer;
 using UnityEngine;
 using Xunit;
 using ZalmeNo;
+using ZalmeNo.Internal.Proto.QuadaNia;
 using ZalmeNo.Model;
 
 // The frame loop, the model and the singletons are static, as in Unity: one test at a time.
@@ -37,6 +38,25 @@ namespace FruitSlots.Tests
         {
             Scene = Scene.Load(localServer, tokenHex);
             return Scene;
+        }
+
+        // The scene loaded (with the local logic server) and its main FSM and player 1 in Ready.
+        public static TestHost Ready()
+        {
+            var host = new TestHost();
+            try
+            {
+                host.Load();
+                Assert.True(StepUntil(() => Settings.Fsm.CurrentStateName == "Ready" && host.PlayerState(1) == "Ready", 10, 0.1f), "not ready");
+            }
+            catch
+            {
+                host.Dispose(); // the scene's singletons must not outlive a failed start
+                throw;
+            }
+
+            System.Threading.Thread.Sleep(210); // the input states ignore presses for a while of the wall clock after they are made; the stepped clock outruns it
+            return host;
         }
 
         public static void Step(float seconds, float dt = 0.05f)
@@ -65,6 +85,26 @@ namespace FruitSlots.Tests
             }
 
             return condition();
+        }
+
+        // Waits for what a thread does (a push of the server, an answer, a connection): the clock goes on no faster than real time
+        // meanwhile, for up to 30 s.
+        public static void WaitFor(Func<bool> done, string what)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 30)
+            {
+                FrameLoop.Step(0.002f);
+                System.Threading.Thread.Sleep(2);
+            }
+
+            Assert.True(done(), what);
+        }
+
+        // The result of the round being played, pushed by the server (what the main FSM's PlayStart waits for).
+        public static void WaitForRoundResult()
+        {
+            WaitFor(() => Settings.Model.Get<PFruitSlotStates>("StateResponse").PrevState.Id > Settings.Model.Get("LastShowStateId", 0UL), "no round result");
         }
 
         // A player's button pressed and released (after `hold` seconds of the clock); the game reads input times from the wall clock,
