@@ -1,4 +1,6 @@
 // Stand-in for a player's buttons on the cabinet (a device): a typed press becomes that player's button events.
+using System.Collections.Generic;
+using System.Linq;
 using SolreTec.Common.Device;
 using UnityEngine;
 
@@ -6,24 +8,22 @@ namespace FruitSlots.Example
 {
     public class PlayerButtons : APlayerDevice
     {
-        private ECustomInputCode _held;
-        private float _releaseAt = -1;
+        private readonly Dictionary<ECustomInputCode, float> _releaseAt = new Dictionary<ECustomInputCode, float>();
 
-        // Presses the button and releases it after `seconds` of the frame clock (0: on the next frame).
+        // Presses the button and releases it after `seconds` of the frame clock (0: on the next frame), whatever else is pressed meanwhile.
         public void Press(ECustomInputCode code, float seconds = 0)
         {
             Report(code, true);
-            _held = code;
-            _releaseAt = Time.time + seconds;
+            _releaseAt[code] = Time.time + seconds;
         }
 
         private void Update()
         {
-            if (_releaseAt < 0 || Time.time < _releaseAt)
-                return;
-
-            _releaseAt = -1;
-            Report(_held, false);
+            foreach (ECustomInputCode code in _releaseAt.Where(h => Time.time >= h.Value).Select(h => h.Key).ToList())
+            {
+                _releaseAt.Remove(code);
+                Report(code, false);
+            }
         }
     }
 }
