@@ -1,7 +1,8 @@
 // Does the host's part: what Unity does when it loads the FruitSlots scene, then its frame loop, on the Unity stand-in.
 // Typed lines press the players' buttons: "<player> <key>" (key: an ECustomInputCode name) or "<player> <key> hold <seconds>";
 // other lines go to the game server stand-in as operator/cash desk commands (cashin 1 500, jackpot 2 1000, restart ...); "quit" ends.
-// Once a second it prints what the screen shows. --local plays with GameClient's debug logic server instead of the server stand-in.
+// Once a second it prints what the screen shows: a line for the main state, a line a player.
+// --local plays with GameClient's debug logic server instead of the server stand-in.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -14,6 +15,7 @@ using log4net.Repository.Hierarchy;
 using SolreTec;
 using SolreTec.Common.Device;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace FruitSlots.Example
 {
@@ -89,12 +91,22 @@ namespace FruitSlots.Example
 
         private static void Print(Scene scene)
         {
+            string sceneName = SceneManager.GetActiveScene().name;
+            bool idle = ZalmeNo.Settings.Model?.GetBool("FieldIdleActive") ?? false;
             Console.WriteLine($"[{Time.time,6:0.0}s] {ZalmeNo.Settings.Fsm?.CurrentStateName} timer {scene.Timer.text}"
-                + $" jackpots {string.Join(", ", scene.Jackpots.Where(j => j.gameObject.activeSelf).Select(j => j.text))}");
+                + $" jackpots {string.Join(", ", scene.Jackpots.Where(j => j.gameObject.activeSelf).Select(j => j.text))}"
+                + (sceneName != scene.Root.name ? $" | scene {sceneName}" : "")
+                + (idle ? " | idle field" : scene.Lamp != "" ? $" | lamp {scene.Lamp}" : "")
+                + (scene.Stop != "" ? $" | stop {scene.Stop}" : "")
+                + (scene.StarsInFlight > 0 ? $" | stars {scene.StarsInFlight}" : ""));
             for (int i = 0; i < scene.Players.Length; i++)
             {
                 PlayerView p = scene.Players[i];
-                Console.WriteLine($"  P{i + 1} balance {p.Balance.text} | win {p.Win.text} | {p.TotalBet.text} | {p.Start.text} | {p.Tooltip.text} | {p.Status}"
+                Console.WriteLine($"  P{i + 1} balance {p.Balance.text} | win {p.Win.text} | {p.TotalBet.text} | {p.Start.text} | {p.Tooltip.text} | {p.Status} | on {p.Selected}"
+                    + (p.Bets != "" ? $" | bets {p.Bets}" : "")
+                    + (p.RiskGame.activeSelf ? $" | risk {p.Double.text}" : "")
+                    + (p.Popup != null ? $" | popup {p.Popup}" : "")
+                    + (p.WinPopup != null ? $" | {p.WinPopup}" : "")
                     + (p.Error.gameObject.activeInHierarchy ? $" | {p.Error.text}" : ""));
             }
         }

@@ -2,11 +2,13 @@
 // (Awake/OnEnable in hierarchy order). Engine scenes are not part of the code: this builds the same objects by hand; missing art is blank.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using FruitSlots._SRC;
 using FruitSlots._SRC.Data;
 using FruitSlots._SRC.Field;
 using FruitSlots._SRC.FSM_PlayerFruit;
+using FruitSlots._SRC.FSM_PlayerFruit.MiniGame;
 using FruitSlots._SRC.FSM_Fruit;
 using FruitSlots._SRC.Player;
 using FruitSlots._SRC.Sectors;
@@ -29,10 +31,17 @@ namespace FruitSlots.Example
     public class PlayerView
     {
         public PlayerButtons Buttons;
-        public TMP_Text Balance, Win, TotalBet, Start, Tooltip, Error;
-        public GameObject[] StatusPanels;
+        public TMP_Text Balance, Win, TotalBet, Start, Tooltip, Error, Double;
+        public GameObject[] StatusPanels, WinPopups, Popups;
+        public GameObject RiskGame;
+        public List<(string Name, GameObject Selector)> Sectors = new List<(string, GameObject)>();
+        public List<(EFruitsType Fruit, TMP_Text Count)> BetCounts = new List<(EFruitsType, TMP_Text)>();
 
         public string Status => StatusPanels.FirstOrDefault(p => p.activeSelf)?.name ?? "-";
+        public string Selected => Sectors.FirstOrDefault(s => s.Selector.activeSelf).Name ?? "-";
+        public string Bets => string.Join(" ", BetCounts.Where(b => b.Count.text != "00").Select(b => $"{b.Fruit} {b.Count.text}"));
+        public string Popup => Popups.Where(p => p.activeSelf).Select(p => string.Join(" ", p.GetComponentsInChildren<TMP_Text>().Select(t => t.text))).FirstOrDefault();
+        public string WinPopup => WinPopups.FirstOrDefault(w => w.activeSelf)?.name;
     }
 
     public class Scene
@@ -43,6 +52,18 @@ namespace FruitSlots.Example
         public LogoItem Logo;
         public VideoPlayer Banner;
         public PlayerView[] Players;
+        public ReelSector[] Reels;
+        public StarController[] Stars;
+
+        // The reel the lamp is on (the brightest lit one) and the reels it stopped on (the win frame), with their fruits.
+        public string Lamp => string.Join(", ", Enumerable.Range(0, Reels.Length).Where(r => Part(r, "Frame").sprite == null && Part(r, "Background").color.a > 0)
+            .OrderByDescending(r => Part(r, "Background").color.a).Take(1).Select(Reel));
+        public string Stop => string.Join(", ", Enumerable.Range(0, Reels.Length).Where(r => Part(r, "Frame").sprite != null).Select(Reel));
+        public int StarsInFlight => Stars.Count(s => s.gameObject.activeSelf && s.circleImage.enabled);
+
+        private Image Part(int reel, string name) => Reels[reel].GetComponentsInChildren<Image>(true).First(i => i.name == name);
+
+        private string Reel(int reel) => $"{reel} {Reels[reel].CurrentType}";
 
         public static Scene Load(bool localServer, string tokenHex = null, int players = 5)
         {
@@ -61,12 +82,16 @@ namespace FruitSlots.Example
                 .Set("loadingAnimationCurve", new AnimationCurve());
 
             var stars = Add<ReelsLuckyStarPool>(root, "Stars");
-            stars.Set("_items", Enumerable.Range(0, 6).Select(i => Star(stars.transform)).ToList());
-            var config = ScriptableObject.CreateInstance<SectorConfig>().Set("Time", 0.3f);
+            scene.Stars = Enumerable.Range(0, 6).Select(i => Star(stars.transform)).ToArray();
+            stars.Set("_items", scene.Stars.ToList());
+            // no art: a lit reel gets the highlight colour, a won one the win frame
+            var config = ScriptableObject.CreateInstance<SectorConfig>().Set("Time", 0.3f)
+                .Set("HighlightSectorColor", Color.white).Set("WinFrame", Sprite.Create(null, default, default));
+            scene.Reels = Enumerable.Range(0, 24).Select(i => Sector(root, i, config)).ToArray();
             Add<Reels>(root, "Field")
                 .Set("_stopThreshold", 3)
                 .Set("_stars", stars)
-                .Set("_sectors", Enumerable.Range(0, 24).Select(i => Sector(root, i, config)).ToArray());
+                .Set("_sectors", scene.Reels);
 
             scene.Timer = Add<TMP_Text>(root, "Timer");
             scene.Timer.gameObject.AddComponent<FruitTimer>().Set("text", scene.Timer);
@@ -183,7 +208,7 @@ namespace FruitSlots.Example
                 .Set("_errorPopup", error)
                 .Set("_tError", view.Error)
                 .Set("_tPlay", view.Start = Add<TMP_Text>(p, "StartText"))
-                .Set("_riskGame", Add<RectTransform>(p, "RiskGame").gameObject)
+                .Set("_riskGame", view.RiskGame = Add<RectTransform>(p, "RiskGame").gameObject)
                 .Set("_normalGame", Add<RectTransform>(p, "NormalGame").gameObject)
                 .Set("_takeOrRiskMsg", Anim(p, "TakeOrRisk"));
 
@@ -205,12 +230,13 @@ namespace FruitSlots.Example
                 .Set("_timeAnim", 0.2f).Set("_alpha", status.gameObject.AddComponent<CanvasGroup>());
 
             Add<FruitPlayerWin>(p, "Win").Set("_win", Digits(p, "WinDigits", out view.Win));
-            Add<FruitPlayerRiskGameNum>(p, "RiskNum").Set("_doubleText", Add<TMP_Text>(p, "DoubleText"));
+            Add<FruitPlayerRiskGameNum>(p, "RiskNum").Set("_doubleText", view.Double = Add<TMP_Text>(p, "DoubleText"));
             Add<PlayerWaitPlate>(p, "WaitPlate").Set("_showAnim", Anim(p, "WaitPlateAnim"))
                 .Set("_waitText", Add<TMP_Text>(p, "WaitText")).Set("_readyText", Add<TMP_Text>(p, "ReadyText"))
                 .Set("_totalBetText", view.TotalBet = Add<TMP_Text>(p, "TotalBet"));
+            view.WinPopups = new[] { Anim(p, "BigWin").gameObject, Anim(p, "YouWin").gameObject };
             Add<WinPopup>(p, "WinPopup").Set("_animator", Anim(p, "WinPopupAnim"))
-                .Set("_bigWin", Anim(p, "BigWin").gameObject).Set("_win", Anim(p, "YouWin").gameObject);
+                .Set("_bigWin", view.WinPopups[0]).Set("_win", view.WinPopups[1]);
 
             var popups = Add<PlayerPopupController>(p, "Popups");
             popups.Set("_bindOnGameEvent", true).Set("popups", new System.Collections.Generic.List<APlayerPopup>
@@ -220,18 +246,25 @@ namespace FruitSlots.Example
                 Popup<PlayerPopupSpine>(popups.transform, EGameEventType.Jackpot).Set("anim", Add<SkeletonGraphic>(popups.transform, "JackpotAnim")).Set("timeAnim", 3f),
                 Popup<PlayerPopupSpine>(popups.transform, EGameEventType.FinalBonus).Set("anim", Add<SkeletonGraphic>(popups.transform, "FinalBonusAnim")).Set("timeAnim", 3f)
             });
+            view.Popups = popups.GetComponentsInChildren<APlayerPopup>(true).Select(x => x.gameObject).ToArray();
 
             foreach (int id in AStatePlayerBaseFruit.BetSectors)
             {
-                var sector = Add<FruitPlayerSectorBet>(p, "Sector" + id).Set("_sectorId", id).Set("_selectorEnable", Anim(p, $"Sector{id}Selector"))
+                var selector = Anim(p, $"Sector{id}Selector");
+                view.Sectors.Add((((EFruitsType)(id - 1)).ToString(), selector.gameObject));
+                var sector = Add<FruitPlayerSectorBet>(p, "Sector" + id).Set("_sectorId", id).Set("_selectorEnable", selector)
                     .Set("_activeAnim", Anim(p, $"Sector{id}Active")).Set("_winAnim", Anim(p, $"Sector{id}Win"));
+                var count = Add<TMP_Text>(sector.transform, "Count");
+                view.BetCounts.Add(((EFruitsType)(id - 1), count));
                 sector.gameObject.AddComponent<FruitPlayerSectorBetCount>().Set("_fruitsType", (EFruitsType)(id - 1))
-                    .Set("_changeValueAnim", Anim(p, $"Sector{id}Change")).Set("_valueText", Add<TMP_Text>(sector.transform, "Count"));
+                    .Set("_changeValueAnim", Anim(p, $"Sector{id}Change")).Set("_valueText", count);
             }
 
             foreach (int id in AStatePlayerBaseFruit.GameButtonsSectors.Concat(AStatePlayerBaseFruit.RiskSectors).Append(AStatePlayerBaseFruit.CancelSector))
             {
-                Add<FruitPlayerSectorButton>(p, "Sector" + id).Set("_sectorId", id).Set("_selectorEnable", Anim(p, $"Sector{id}Selector"))
+                var selector = Anim(p, $"Sector{id}Selector");
+                view.Sectors.Add((id switch { 101 => "Clear", 102 => "Start", 120 => "Cancel", _ => ((ERiskButtonType)id).ToString() }, selector.gameObject));
+                Add<FruitPlayerSectorButton>(p, "Sector" + id).Set("_sectorId", id).Set("_selectorEnable", selector)
                     .Set("_clickAnim", Anim(p, $"Sector{id}Click")).Set("_activeAnim", Anim(p, $"Sector{id}Active")).Set("_disableObj", Anim(p, $"Sector{id}Disabled"));
             }
 
@@ -240,8 +273,8 @@ namespace FruitSlots.Example
 
         private static T Popup<T>(Transform parent, EGameEventType type) where T : APlayerPopup
         {
-            return Add<T>(parent, type.ToString()).Set("tTitle", Add<TMP_Text>(parent, type + "Title"))
-                .Set("tValue", Add<TMP_Text>(parent, type + "Value")).Set("popupType", type);
+            var popup = Add<T>(parent, type.ToString());
+            return popup.Set("tTitle", Add<TMP_Text>(popup.transform, "Title")).Set("tValue", Add<TMP_Text>(popup.transform, "Value")).Set("popupType", type);
         }
     }
 }
