@@ -2,11 +2,13 @@
 // Typed lines press the players' buttons: "<player> <key>" (key: an ECustomInputCode name) or "<player> <key> hold <seconds>";
 // other lines go to the game server stand-in as operator/cash desk commands (cashin 1 500, jackpot 2 1000, restart ...); "quit" ends.
 // Once a second it prints what the screen shows: a line for the main state, a line a player.
-// --local plays with GameClient's debug logic server instead of the server stand-in.
+// --local plays with GameClient's debug logic server instead of the server stand-in; if the game server's port is taken, it plays with
+// the server there (operator commands are then typed to that server).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
 using FruitSlotsServer;
 using log4net;
@@ -33,8 +35,17 @@ namespace FruitSlots.Example
             GameServer server = null;
             if (!local)
             {
-                server = new GameServer(Cfg.ServerConnectionConfig[UrlType.Local].PortTcp, Cfg.HttpPort, Cfg.RoundSeconds * 1000L, Cfg.StartBalance);
-                server.Start();
+                int port = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
+                server = new GameServer(port, Cfg.HttpPort, Cfg.RoundSeconds * 1000L, Cfg.StartBalance);
+                try
+                {
+                    server.Start();
+                }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.AddressAlreadyInUse)
+                {
+                    Console.WriteLine($"Port {port} is taken: playing with the game server there");
+                    server = null;
+                }
             }
 
             var lines = new BlockingCollection<string>();
