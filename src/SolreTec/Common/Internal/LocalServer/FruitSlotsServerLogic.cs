@@ -152,9 +152,10 @@ namespace SolreTec.Common.Internal.LocalServer
         {
             if (_current == null)
             {
-                // round ids start at 1: the client takes a last shown id of 0 for "none shown yet"
-                _prev = new PFruitSlotState { Id = 1 };
-                _current = new PFruitSlotState { Id = 2, NextTime = nowMs + _roundMs, CurrentTime = nowMs };
+                // round ids go on from the clock, so a restarted server goes on past the ids it played (the client waits for a round
+                // past the last it showed); they start at 1: the client takes a last shown id of 0 for "none shown yet"
+                _prev = new PFruitSlotState { Id = 1 + (ulong)(nowMs / _roundMs) };
+                _current = new PFruitSlotState { Id = _prev.Id + 1, NextTime = nowMs + _roundMs, CurrentTime = nowMs };
             }
         }
 
