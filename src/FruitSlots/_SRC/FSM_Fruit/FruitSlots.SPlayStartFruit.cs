@@ -1,6 +1,8 @@
 namespace FruitSlots._SRC.FSM_Fruit
 {
+    using System;
     using System.Linq;
+    using SolreTec.Common.Internal.Client;
     using Data;
     using ZalmeNo.FSM;
     using ZalmeNo.Internal.Proto.QuadaNia;
@@ -24,6 +26,14 @@ namespace FruitSlots._SRC.FSM_Fruit
             if(this.StateResponse.PrevState.Id <= this.LastShowStateId || this.StateResponse.PrevState.Sectors.Count <= 0)
                 return;
             Parent.Change("PlayStop");
+        }
+
+        // The round is late: ask the server again. A send into a connection the server has closed fails and the client connects
+        // again; a request subscribes the connection to the server's rounds.
+        [Loop(5f, 5f)]
+        private void AskAgain()
+        {
+            GameClient.Instance.RequestReconnect().Subscribe(_ => { }, e => Log.Warn(e.Message));
         }
 
     }
