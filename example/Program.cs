@@ -1,11 +1,14 @@
 // Does the host's part: what Unity does when it loads the FruitSlots scene, then its frame loop, on the Unity stand-in.
 // Typed lines press the players' buttons: "<player> <key>" (key: an ECustomInputCode name) or "<player> <key> hold <seconds>";
 // other lines go to the game server stand-in as operator/cash desk commands (cashin 1 500, jackpot 2 1000, restart ...); "quit" ends.
-// Once a second it prints what the screen shows. --local plays with GameClient's debug logic server instead of the server stand-in.
+// Once a second it prints what the screen shows: a line for the main state, a line a player.
+// --local plays with GameClient's debug logic server instead of the server stand-in; if the game server's port is taken, it plays with
+// the server there (operator commands are then typed to that server).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
 using FruitSlotsServer;
 using log4net;
@@ -14,6 +17,7 @@ using log4net.Repository.Hierarchy;
 using SolreTec;
 using SolreTec.Common.Device;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace FruitSlots.Example
 {
@@ -31,8 +35,17 @@ namespace FruitSlots.Example
             GameServer server = null;
             if (!local)
             {
-                server = new GameServer(Cfg.ServerConnectionConfig[UrlType.Local].PortTcp, Cfg.HttpPort, Cfg.RoundSeconds * 1000L, Cfg.StartBalance);
-                server.Start();
+                int port = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
+                server = new GameServer(port, Cfg.HttpPort, Cfg.RoundSeconds * 1000L, Cfg.StartBalance);
+                try
+                {
+                    server.Start();
+                }
+                catch (SocketException e) when (e.SocketErrorCode == SocketError.AddressAlreadyInUse)
+                {
+                    Console.WriteLine($"Port {port} is taken: playing with the game server there");
+                    server = null;
+                }
             }
 
             var lines = new BlockingCollection<string>();
@@ -89,12 +102,22 @@ namespace FruitSlots.Example
 
         private static void Print(Scene scene)
         {
+            string sceneName = SceneManager.GetActiveScene().name;
+            bool idle = ZalmeNo.Settings.Model?.GetBool("FieldIdleActive") ?? false;
             Console.WriteLine($"[{Time.time,6:0.0}s] {ZalmeNo.Settings.Fsm?.CurrentStateName} timer {scene.Timer.text}"
-                + $" jackpots {string.Join(", ", scene.Jackpots.Where(j => j.gameObject.activeSelf).Select(j => j.text))}");
+                + $" jackpots {string.Join(", ", scene.Jackpots.Where(j => j.gameObject.activeSelf).Select(j => j.text))}"
+                + (sceneName != scene.Root.name ? $" | scene {sceneName}" : "")
+                + (idle ? " | idle field" : scene.Lamp != "" ? $" | lamp {scene.Lamp}" : "")
+                + (scene.Stop != "" ? $" | stop {scene.Stop}" : "")
+                + (scene.StarsInFlight > 0 ? $" | stars {scene.StarsInFlight}" : ""));
             for (int i = 0; i < scene.Players.Length; i++)
             {
                 PlayerView p = scene.Players[i];
-                Console.WriteLine($"  P{i + 1} balance {p.Balance.text} | win {p.Win.text} | {p.TotalBet.text} | {p.Start.text} | {p.Tooltip.text} | {p.Status}"
+                Console.WriteLine($"  P{i + 1} balance {p.Balance.text} | win {p.Win.text} | {p.TotalBet.text} | {p.Start.text} | {p.Tooltip.text} | {p.Status} | on {p.Selected}"
+                    + (p.Bets != "" ? $" | bets {p.Bets}" : "")
+                    + (p.RiskGame.activeSelf ? $" | risk {p.Double.text}" : "")
+                    + (p.Popup != null ? $" | popup {p.Popup}" : "")
+                    + (p.WinPopup != null ? $" | {p.WinPopup}" : "")
                     + (p.Error.gameObject.activeInHierarchy ? $" | {p.Error.text}" : ""));
             }
         }
