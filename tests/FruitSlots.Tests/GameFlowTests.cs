@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using FruitSlots._SRC;
 using FruitSlots._SRC.Data;
@@ -24,19 +23,16 @@ namespace FruitSlots.Tests
     {
         private static string Main => Settings.Fsm.CurrentStateName;
 
-        // The scene loaded and in Ready; its reel art dressed so that a lit reel and the win frame show.
+        // The scene loaded and in Ready; reel i stands at x = i.
         private static TestHost ReadyHost()
         {
             TestHost host = TestHost.Ready();
-            DressReels(host);
+            PlaceReels(host);
             return host;
         }
 
-        // The scene has no art: a lit reel gets some highlight colour, a won one the win frame; reel i stands at x = i.
-        private static void DressReels(TestHost host)
+        private static void PlaceReels(TestHost host)
         {
-            var config = (SectorConfig)typeof(ReelSector).GetField("_config", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Reel(host, 0));
-            config.Set("HighlightSectorColor", Color.white).Set("WinFrame", Sprite.Create(null, default, default));
             for (int i = 0; i < 24; i++)
             {
                 Reel(host, i).transform.position = new Vector3(i, 0, 0);
@@ -49,7 +45,7 @@ namespace FruitSlots.Tests
         private static T PlayerPart<T>(TestHost host, string name) where T : Component =>
             host.Scene.Players[0].Buttons.transform.parent.GetComponentsInChildren<T>(true).First(c => c.name == name);
 
-        private static ReelSector Reel(TestHost host, int index) => Find<ReelSector>(host, "ReelSector" + index);
+        private static ReelSector Reel(TestHost host, int index) => host.Scene.Reels[index];
 
         private static bool Lit(TestHost host, int index) => Reel(host, index).GetComponentsInChildren<Image>(true).First(i => i.name == "Background").color.a > 0;
 
@@ -88,7 +84,7 @@ namespace FruitSlots.Tests
             Assert.True(Time.time >= 1f, "Ready before the 1 s loading screen ended");
             Assert.Equal(1f, bar.fillAmount);
 
-            DressReels(host);
+            PlaceReels(host);
             Assert.NotEqual("", host.Scene.Timer.text); // Ready counts down to the spin
             var statuses = new List<EFruitGameStatus> { EFruitGameStatus.Bet };
             Settings.Model.EventManager.AddAction<EFruitGameStatus>(Constants.OnChanged("GameStatus"), statuses.Add);
@@ -104,8 +100,7 @@ namespace FruitSlots.Tests
             Assert.True(TestHost.StepUntil(() => Main == "Win", 10));
             Assert.Equal(new[] { 9, 14, 23 }, WonReels(host));
             // a star flew from the landing reel to each extra one
-            var stars = host.Scene.Root.GetComponentsInChildren<StarController>(true);
-            Assert.Equal(new[] { 14f, 23f }, stars.Select(s => s.transform.position.x).Where(x => x > 0).OrderBy(x => x));
+            Assert.Equal(new[] { 14f, 23f }, host.Scene.Stars.Select(s => s.transform.position.x).Where(x => x > 0).OrderBy(x => x));
 
             Assert.True(TestHost.StepUntil(() => Main == "Ready", 5, 0.1f));
             Assert.Empty(WonReels(host));

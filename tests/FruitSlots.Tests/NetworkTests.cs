@@ -47,9 +47,9 @@ namespace FruitSlots.Tests
             }
         }
 
-        private static GameServer StartServer(int port)
+        private static GameServer StartServer(int port, long roundMs = 60000)
         {
-            var server = new GameServer(port, TestHost.FreePort(), 60000, StartBalance);
+            var server = new GameServer(port, TestHost.FreePort(), roundMs, StartBalance);
             server.Start();
             return server;
         }
@@ -96,6 +96,32 @@ namespace FruitSlots.Tests
             }
             finally
             {
+                Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = configured;
+            }
+        }
+
+        // The server restarts while the game waits for a round: the game, finding the round late, asks again; the send into the
+        // closed connection fails, the client connects again, and the new server's next round is played.
+        [Fact]
+        public void GameGoesOnWithAServerRestartedMidRound()
+        {
+            using var host = new TestHost();
+            int port = TestHost.FreePort(), configured = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
+            Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = port;
+            GameServer server = StartServer(port, 6000);
+            try
+            {
+                host.Load(localServer: false);
+                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "Ready", "not ready");
+                server.Dispose();
+                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "PlayStart", "no round started");
+                server = StartServer(port, 6000);
+                TestHost.WaitFor(() => !GameClient.Instance.Connected, "the closed connection is not noticed");
+                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "Win", "no round after the restart");
+            }
+            finally
+            {
+                server.Dispose();
                 Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = configured;
             }
         }
