@@ -77,27 +77,32 @@ namespace FruitSlots.Tests
             return GameClient.Instance.Request(new PFruitSlotGameRequest { Info = new PFruitSlotInfo() });
         }
 
+        // The game's server setting pointed at a free loopback port while the test runs.
+        private sealed class ServerPort : IDisposable
+        {
+            private readonly int _configured = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
+            public readonly int Port = TestHost.FreePort();
+
+            public ServerPort() => Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = Port;
+
+            public void Dispose() => Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = _configured;
+        }
+
+        private static string MainState => Settings.Fsm.CurrentStateName;
+
         // The main FSM's Init asks for the game's info until it is answered: its first request goes out while no server listens
         // (lost, it times out), then a server starts.
         [Fact]
         public void InitAsksForInfoUntilAServerAnswersThenEntersReady()
         {
             using var host = new TestHost();
-            int port = TestHost.FreePort(), configured = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
-            Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = port;
-            try
-            {
-                host.Load(localServer: false);
-                TestHost.StepUntil(() => false, 0.5f, 0.05f, 10);
-                Assert.Equal("Init", Settings.Fsm.CurrentStateName);
-                using GameServer server = StartServer(port);
-                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "Ready", "not ready");
-                Assert.Equal(10, Settings.Model.GetInt("BetCost"));
-            }
-            finally
-            {
-                Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = configured;
-            }
+            using var port = new ServerPort();
+            host.Load(localServer: false);
+            TestHost.StepUntil(() => false, 0.5f, 0.05f, 10);
+            Assert.Equal("Init", MainState);
+            using GameServer server = StartServer(port.Port);
+            TestHost.WaitFor(() => MainState == "Ready", "not ready");
+            Assert.Equal(10, Settings.Model.GetInt("BetCost"));
         }
 
         // The server restarts while the game waits for a round: the game, finding the round late, asks again; the send into the
@@ -106,24 +111,17 @@ namespace FruitSlots.Tests
         public void GameGoesOnWithAServerRestartedMidRound()
         {
             using var host = new TestHost();
-            int port = TestHost.FreePort(), configured = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
-            Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = port;
-            GameServer server = StartServer(port, 6000);
-            try
+            using var port = new ServerPort();
+            using (StartServer(port.Port, 6000))
             {
                 host.Load(localServer: false);
-                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "Ready", "not ready");
-                server.Dispose();
-                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "PlayStart", "no round started");
-                server = StartServer(port, 6000);
-                TestHost.WaitFor(() => !GameClient.Instance.Connected, "the closed connection is not noticed");
-                TestHost.WaitFor(() => Settings.Fsm.CurrentStateName == "Win", "no round after the restart");
+                TestHost.WaitFor(() => MainState == "Ready", "not ready");
             }
-            finally
-            {
-                server.Dispose();
-                Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = configured;
-            }
+
+            TestHost.WaitFor(() => MainState == "PlayStart", "no round started");
+            using GameServer server = StartServer(port.Port, 6000);
+            TestHost.WaitFor(() => !GameClient.Instance.Connected, "the closed connection is not noticed");
+            TestHost.WaitFor(() => MainState == "Win", "no round after the restart");
         }
 
         [Fact]
