@@ -104,22 +104,26 @@ namespace FruitSlots.Example
         {
             string sceneName = SceneManager.GetActiveScene().name;
             bool idle = ZalmeNo.Settings.Model?.GetBool("FieldIdleActive") ?? false;
+            int stars = scene.StarsInFlight;
             Console.WriteLine($"[{Time.time,6:0.0}s] {ZalmeNo.Settings.Fsm?.CurrentStateName} timer {scene.Timer.text}"
                 + $" jackpots {string.Join(", ", scene.Jackpots.Where(j => j.gameObject.activeSelf).Select(j => j.text))}"
-                + (sceneName != scene.Root.name ? $" | scene {sceneName}" : "")
-                + (idle ? " | idle field" : scene.Lamp != "" ? $" | lamp {scene.Lamp}" : "")
-                + (scene.Stop != "" ? $" | stop {scene.Stop}" : "")
-                + (scene.StarsInFlight > 0 ? $" | stars {scene.StarsInFlight}" : ""));
+                + Part("scene", sceneName != scene.Root.name ? sceneName : null)
+                + (idle ? " | idle field" : Part("lamp", scene.Lamp))
+                + Part("stop", scene.Stop)
+                + Part("stars", stars > 0 ? stars.ToString() : null));
             for (int i = 0; i < scene.Players.Length; i++)
             {
                 PlayerView p = scene.Players[i];
                 Console.WriteLine($"  P{i + 1} balance {p.Balance.text} | win {p.Win.text} | {p.TotalBet.text} | {p.Start.text} | {p.Tooltip.text} | {p.Status} | on {p.Selected}"
-                    + (p.Bets != "" ? $" | bets {p.Bets}" : "")
-                    + (p.RiskGame.activeSelf ? $" | risk {p.Double.text}" : "")
-                    + (p.Popup != null ? $" | popup {p.Popup}" : "")
-                    + (p.WinPopup != null ? $" | {p.WinPopup}" : "")
-                    + (p.Error.gameObject.activeInHierarchy ? $" | {p.Error.text}" : ""));
+                    + Part("bets", p.Bets)
+                    + Part("risk", p.RiskGame.activeSelf ? p.Double.text : null)
+                    + Part("popup", p.Popup)
+                    + Part("", p.WinPopup)
+                    + Part("", p.Error.gameObject.activeInHierarchy ? p.Error.text : null));
             }
         }
+
+        // " | label value" when there is a value to show.
+        private static string Part(string label, string value) => string.IsNullOrEmpty(value) ? "" : $" | {label}{(label == "" ? "" : " ")}{value}";
     }
 }

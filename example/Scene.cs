@@ -250,13 +250,14 @@ namespace FruitSlots.Example
 
             foreach (int id in AStatePlayerBaseFruit.BetSectors)
             {
+                var fruit = (EFruitsType)(id - 1);
                 var selector = Anim(p, $"Sector{id}Selector");
-                view.Sectors.Add((((EFruitsType)(id - 1)).ToString(), selector.gameObject));
+                view.Sectors.Add((fruit.ToString(), selector.gameObject));
                 var sector = Add<FruitPlayerSectorBet>(p, "Sector" + id).Set("_sectorId", id).Set("_selectorEnable", selector)
                     .Set("_activeAnim", Anim(p, $"Sector{id}Active")).Set("_winAnim", Anim(p, $"Sector{id}Win"));
                 var count = Add<TMP_Text>(sector.transform, "Count");
-                view.BetCounts.Add(((EFruitsType)(id - 1), count));
-                sector.gameObject.AddComponent<FruitPlayerSectorBetCount>().Set("_fruitsType", (EFruitsType)(id - 1))
+                view.BetCounts.Add((fruit, count));
+                sector.gameObject.AddComponent<FruitPlayerSectorBetCount>().Set("_fruitsType", fruit)
                     .Set("_changeValueAnim", Anim(p, $"Sector{id}Change")).Set("_valueText", count);
             }
 

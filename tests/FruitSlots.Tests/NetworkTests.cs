@@ -27,11 +27,11 @@ namespace FruitSlots.Tests
         private sealed class Client : IDisposable
         {
             private readonly GameObject _go = new GameObject("GameClient");
-            private readonly int _port = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
+            private readonly ServerPort _setting;
 
             public Client(int port, string token = null, int compressionFromSize = 1000, EGameType game = EGameType.FruitsSlot)
             {
-                Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = port;
+                _setting = new ServerPort(port);
                 Settings.Fsm = new ZalmeNo.FSM.FSM();
                 _go.SetActive(false);
                 _go.AddComponent<GameClient>().Set("_gameType", game).Set("_tokenHex", token).Set("compressionFromSize", compressionFromSize);
@@ -43,7 +43,7 @@ namespace FruitSlots.Tests
             {
                 UnityEngine.Object.Destroy(_go);
                 FrameLoop.Step(0);
-                Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = _port;
+                _setting.Dispose();
             }
         }
 
@@ -77,13 +77,13 @@ namespace FruitSlots.Tests
             return GameClient.Instance.Request(new PFruitSlotGameRequest { Info = new PFruitSlotInfo() });
         }
 
-        // The game's server setting pointed at a free loopback port while the test runs.
+        // The game's server setting pointed at a loopback port (a free one unless given) while the test runs.
         private sealed class ServerPort : IDisposable
         {
             private readonly int _configured = Cfg.ServerConnectionConfig[UrlType.Local].PortTcp;
-            public readonly int Port = TestHost.FreePort();
+            public readonly int Port;
 
-            public ServerPort() => Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = Port;
+            public ServerPort(int port = 0) => Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = Port = port > 0 ? port : TestHost.FreePort();
 
             public void Dispose() => Cfg.ServerConnectionConfig[UrlType.Local].PortTcp = _configured;
         }
