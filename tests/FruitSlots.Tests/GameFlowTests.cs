@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZalmeNo;
+using ZalmeNo.Internal.Proto.QuadaNia;
 using ZalmeNo.Tools;
 using ZalmeNo.Tools.Anims.VFX;
 using Key = SolreTec.Common.Device.ECustomInputCode;
@@ -178,6 +179,18 @@ namespace FruitSlots.Tests
             Assert.True(TestHost.StepUntil(() => host.PlayerState(1) == "Ready", 1));
             Assert.Equal(10000, Balance);
             Assert.Equal("Ready", Main);
+
+            // player 2 bets, then a pushed round holds another player's bet and not player 2's: nothing to cancel, back to Ready
+            host.Press(2, Key.FirstButton);
+            host.Press(2, Key.ScrollMoveUp);
+            host.Press(2, Key.FirstButton);
+            Assert.True(TestHost.StepUntil(() => host.PlayerState(2) == "WaitGameOrCancel", 1));
+            PFruitSlotState round = Settings.Model.Get<PFruitSlotState>("NextState").Clone();
+            round.Bets.Single().PlaceId = 1;
+            Settings.Model.Set("NextState", round);
+            host.Press(2, Key.Button);
+            Assert.Equal("Ready", host.PlayerState(2));
+            Assert.Equal(9990, Settings.Model.GetLong("P2BalanceReal"));
         }
 
         [Fact]
