@@ -165,6 +165,21 @@ namespace FruitSlots.Tests
             Assert.Equal(PDoubleGameStatus.NotEnoughMoney, Assert.IsType<GameTcpException<PDoubleGameStatus>>(doubled.Error).Status);
         }
 
+        // A response already queued for a request dropped since (timed out) is skipped; the next response reaches its waiter.
+        [Fact]
+        public void ResponseOfADroppedRequestIsSkippedAndTheNextDelivered()
+        {
+            var requests = new AxTcpClientRequestCollection<PClientRequest, PClientResponse> { trxRequest = r => r.Trx, trxResponse = r => r.Trx };
+            var dropped = requests.Wait(new PClientRequest { Trx = ByteString.CopyFromUtf8("1") });
+            var waiting = requests.Wait(new PClientRequest { Trx = ByteString.CopyFromUtf8("2") });
+            requests.Result(new PClientResponse { Trx = ByteString.CopyFromUtf8("1") });
+            requests.Remove(dropped);
+            requests.Result(new PClientResponse { Trx = ByteString.CopyFromUtf8("2") });
+            requests.Flush();
+            Assert.Null(dropped.Response);
+            Assert.NotNull(waiting.Response);
+        }
+
         [Fact]
         public void RequestOverTheCompressionSizeIsGzippedAndAnswered()
         {

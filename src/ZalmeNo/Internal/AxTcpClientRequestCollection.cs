@@ -54,9 +54,9 @@ namespace ZalmeNo.Internal
             {
                 RS res = _responseQueue.Dequeue();
                 ByteString trxId = trxResponse(res);
-                if (!_responseWaiter.ContainsKey(trxId))
+                if (!_responseWaiter.ContainsKey(trxId) || _purgeQueue.Contains(trxId))
                 {
-                    return;
+                    continue;
                 }
 
                 _responseWaiter[trxId].SetResponse(res);
