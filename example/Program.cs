@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
@@ -88,10 +89,11 @@ namespace FruitSlots.Example
         private static void Input(Scene scene, GameServer server, string line)
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            float hold = 0;
             if (words.Length >= 2 && int.TryParse(words[0], out int player) && player >= 1 && player <= scene.Players.Length
-                && Enum.TryParse(words[1], true, out ECustomInputCode key))
+                && Enum.TryParse(words[1], true, out ECustomInputCode key)
+                && (words.Length != 4 || words[2] != "hold" || float.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out hold)))
             {
-                float hold = words.Length == 4 && words[2] == "hold" ? float.Parse(words[3]) : 0;
                 scene.Players[player - 1].Buttons.Press(key, hold);
             }
             else if (server == null || !server.Command(line))
