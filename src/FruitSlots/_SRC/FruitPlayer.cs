@@ -85,6 +85,7 @@ namespace FruitSlots._SRC
         {
             if (Model.GetBool(CommonUtils.Field(Index, "ErrorVisible")))
             {
+                OnErrorChanged();
                 _errorPopup.Play();
             }
             else

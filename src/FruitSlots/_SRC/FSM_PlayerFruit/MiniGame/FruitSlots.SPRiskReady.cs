@@ -36,7 +36,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
         protected void UpdateSectors()
         {
             List<int> bannedSectors = new List<int>();
-            if (_startWinBets * _multi * 0.5 <= 1.00)
+            if (_startWinBets * _multi * 0.5 < 1.00)
             {
                 bannedSectors.Add((int) ERiskButtonType.Half);
             }

@@ -40,7 +40,7 @@ namespace SolreTec.Common.GameComponents.GameEvent.Popup
             Path = CPath.Create().Wait(timeAnim).Action(() =>
             {
                 if (!string.IsNullOrEmpty(_soundOnStop)) 
-                    Model.EventManager.Invoke("OnSoundManagerPlay", "popup_out"); 
+                    Model.EventManager.Invoke("OnSoundManagerPlay", _soundOnStop); 
                 anim.SetBool(s_Show, false);
             }).Wait(timeDisable).Action(() =>
             {
