@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result
         {
@@ -45,6 +45,11 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandler());
 
         public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, "HEAD", null);
+
+        // Nothing native to release here.
+        public void Dispose()
+        {
+        }
 
         public string GetResponseHeader(string name) => _headers.TryGetValue(name, out var value) ? value : null;
 

@@ -76,7 +76,7 @@ namespace SolreTec.Common.GameComponents.Logo
 
         private IEnumerator DownloadVideo(string url, IObserver<string> observer)
         {
-            var request = UnityWebRequest.Get(url);
+            using var request = UnityWebRequest.Get(url);
             request.downloadHandler = new DownloadHandlerFile(GetVideoCachePath(url));
 
             _processingDownload = true;
@@ -130,12 +130,16 @@ namespace SolreTec.Common.GameComponents.Logo
                           Log.Error(ex);
                       }, 3, TimeSpan.FromSeconds(1))
                       .ObserveOnMainThread()
-                      .Subscribe(SetVideo);
+                      .Subscribe(path =>
+                      {
+                          SetVideo(path);
+                          OnVideoUrlChanged(); // an address changed during the download
+                      });
         }
 
         private IEnumerator GetDownloadSize(string url, IObserver<long> observer, CancellationToken cancellationToken)
         {
-            var request = UnityWebRequest.Head(url);
+            using var request = UnityWebRequest.Head(url);
             request.timeout = 5;
             request.SendWebRequest();
             while (!request.isDone)

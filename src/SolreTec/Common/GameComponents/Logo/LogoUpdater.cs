@@ -41,7 +41,7 @@ namespace SolreTec.Common.GameComponents.Logo
 
         private IEnumerator DownloadImageFromURL(string url, IObserver<Sprite> observer)
         {
-            UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
+            using UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)
@@ -72,6 +72,12 @@ namespace SolreTec.Common.GameComponents.Logo
 
         private void SetLogo(Sprite logoSprite)
         {
+            if (_cachedLogo != null && _cachedLogo != logoSprite)
+            {
+                Destroy(_cachedLogo.texture);
+                Destroy(_cachedLogo);
+            }
+            _cachedLogo = logoSprite;
             logoImages.ForEach(logo => {
                 if (logo != null)
                     logo.SetSprite(logoSprite);
