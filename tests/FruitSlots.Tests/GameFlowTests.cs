@@ -63,12 +63,12 @@ namespace FruitSlots.Tests
         private static bool Shown(TestHost host, string anim) => PlayerPart<AxAnim>(host, anim).IsPlaying;
 
         // Cherry x1 placed from Ready: FirstButton bets on the selected sector 1, Cherry; Up selects Start (before it: 101, 102).
-        private static void BetOneCherryAndStart(TestHost host)
+        private static void BetOneCherryAndStart(TestHost host, int player = 1)
         {
-            host.Press(1, Key.FirstButton);
-            host.Press(1, Key.ScrollMoveUp);
-            Assert.Equal(102, Settings.Model.GetInt("P1SelectSector"));
-            host.Press(1, Key.FirstButton);
+            host.Press(player, Key.FirstButton);
+            host.Press(player, Key.ScrollMoveUp);
+            Assert.Equal(102, Settings.Model.GetInt($"P{player}SelectSector"));
+            host.Press(player, Key.FirstButton);
         }
 
         [Fact]
@@ -181,9 +181,7 @@ namespace FruitSlots.Tests
             Assert.Equal("Ready", Main);
 
             // player 2 bets, then a pushed round holds another player's bet and not player 2's: nothing to cancel, back to Ready
-            host.Press(2, Key.FirstButton);
-            host.Press(2, Key.ScrollMoveUp);
-            host.Press(2, Key.FirstButton);
+            BetOneCherryAndStart(host, 2);
             Assert.True(TestHost.StepUntil(() => host.PlayerState(2) == "WaitGameOrCancel", 1));
             PFruitSlotState round = Settings.Model.Get<PFruitSlotState>("NextState").Clone();
             round.Bets.Single().PlaceId = 1;
