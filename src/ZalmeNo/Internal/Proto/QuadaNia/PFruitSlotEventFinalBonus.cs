@@ -22,7 +22,7 @@ namespace ZalmeNo.Internal.Proto.QuadaNia {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     public static pbr::MessageDescriptor Descriptor {
-      get { return global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaFruitSlotsReflection.Descriptor.MessageTypes[10]; }
+      get { return global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesFruitSlotsReflection.Descriptor.MessageTypes[10]; }
     }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]

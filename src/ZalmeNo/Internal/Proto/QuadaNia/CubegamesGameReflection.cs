@@ -7,17 +7,17 @@ using pbr = global::Google.Protobuf.Reflection;
 using scg = global::System.Collections.Generic;
 namespace ZalmeNo.Internal.Proto.QuadaNia {
 
-  /// <summary>Holder for reflection information generated from quadania_game.proto</summary>
-  public static partial class QuadaniaGameReflection {
+  /// <summary>Holder for reflection information generated from cubegames_game.proto</summary>
+  public static partial class CubegamesGameReflection {
 
     #region Descriptor
-    /// <summary>File descriptor for quadania_game.proto</summary>
+    /// <summary>File descriptor for cubegames_game.proto</summary>
     public static pbr::FileDescriptor Descriptor {
       get { return descriptor; }
     }
     private static pbr::FileDescriptor descriptor;
 
-    static QuadaniaGameReflection() {
+    static CubegamesGameReflection() {
       byte[] descriptorData = global::System.Convert.FromBase64String(
           string.Concat(
             "ChRjdWJlZ2FtZXNfZ2FtZS5wcm90bxIZY29tLlN0ZWxsYXJCZXRzLmN1YmVn",
@@ -81,7 +81,7 @@ namespace ZalmeNo.Internal.Proto.QuadaNia {
             "Z2FtZXNQAaoCJFN0ZWxsYXJCZXRzLkludGVybmFsLlByb3RvLkN1YmVHYW1l",
             "c2IGcHJvdG8z"));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
-          new pbr::FileDescriptor[] { global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaCommonReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaDummyReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaPilotReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaHiloReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaFruitSlotsReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaDoubleReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaBalloonReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaFrogReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaTowerReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaPilotSplitReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaEventsReflection.Descriptor, },
+          new pbr::FileDescriptor[] { global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesCommonReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesDummyReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesPilotReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesHiloReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesFruitSlotsReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesDoubleReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesBalloonReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesFrogReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesTowerReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesPilotSplitReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesEventsReflection.Descriptor, },
           new pbr::GeneratedClrTypeInfo(new[] {typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PRequestType), typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PResult), }, null, new pbr::GeneratedClrTypeInfo[] {
             new pbr::GeneratedClrTypeInfo(typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PClientRequest), global::ZalmeNo.Internal.Proto.QuadaNia.PClientRequest.Parser, new[]{ "Token", "DeviceId", "PlaceId", "Module", "Trx", "Connection", "Dummy", "Pilot", "Hilo", "FruitSlots", "Double", "Balloon", "Frog", "Tower", "SplitPilot", "PlayersCount", "Auth", "TechnicalWorks" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PClientResponse), global::ZalmeNo.Internal.Proto.QuadaNia.PClientResponse.Parser, new[]{ "Token", "DeviceId", "PlaceId", "Module", "Trx", "Connection", "Dummy", "Pilot", "Hilo", "FruitSlots", "Double", "Balloon", "Frog", "Tower", "SplitPilot", "Balances", "Device", "Event" }, null, null, null, null),

@@ -8,17 +8,17 @@ using scg = global::System.Collections.Generic;
 
 namespace ZalmeNo.Internal.Proto.QuadaNia {
 
-  /// <summary>Holder for reflection information generated from quadania_events.proto</summary>
-  public static class QuadaniaEventsReflection {
+  /// <summary>Holder for reflection information generated from cubegames_events.proto</summary>
+  public static class CubegamesEventsReflection {
 
     #region Descriptor
-    /// <summary>File descriptor for quadania_events.proto</summary>
+    /// <summary>File descriptor for cubegames_events.proto</summary>
     public static pbr::FileDescriptor Descriptor {
       get { return descriptor; }
     }
     private static pbr::FileDescriptor descriptor;
 
-    static QuadaniaEventsReflection() {
+    static CubegamesEventsReflection() {
       byte[] descriptorData = global::System.Convert.FromBase64String(
           string.Concat(
             "ChZjdWJlZ2FtZXNfZXZlbnRzLnByb3RvEhljb20uU3RlbGxhckJldHMuY3Vi",
@@ -200,7 +200,7 @@ namespace ZalmeNo.Internal.Proto.QuadaNia {
             "UAGqAiRTdGVsbGFyQmV0cy5JbnRlcm5hbC5Qcm90by5DdWJlR2FtZXNiBnBy",
             "b3RvMw=="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
-          new pbr::FileDescriptor[] { global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaCommonReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.QuadaniaStateReflection.Descriptor, },
+          new pbr::FileDescriptor[] { global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesCommonReflection.Descriptor, global::ZalmeNo.Internal.Proto.QuadaNia.CubegamesStateReflection.Descriptor, },
           new pbr::GeneratedClrTypeInfo(new[] {typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PEventStatus), }, null, new pbr::GeneratedClrTypeInfo[] {
             new pbr::GeneratedClrTypeInfo(typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PEventInternalRequest), global::ZalmeNo.Internal.Proto.QuadaNia.PEventInternalRequest.Parser, new[]{ "DeviceId", "PlaceId", "GroupId", "Trx", "Timestamp", "AccountId", "UserId", "RemoteIp", "Billing", "Game", "Jackpot", "Activate", "State", "Configuration", "Devices", "DeviceList", "CommitHash" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::ZalmeNo.Internal.Proto.QuadaNia.PEventInternalResponse), global::ZalmeNo.Internal.Proto.QuadaNia.PEventInternalResponse.Parser, new[]{ "DeviceId", "PlaceId", "GroupId", "Trx", "Timestamp", "Billing", "Game", "Jackpot", "State", "Device", "ActivateDevice", "AccountConfigurationChanged", "PresetConfigurationChanged", "Configuration", "DevicesList", "Devices", "CommitHash", "Status", "StatusDescription" }, null, null, null, null),

@@ -7,13 +7,13 @@ using pbr = global::Google.Protobuf.Reflection;
 using scg = global::System.Collections.Generic;
 namespace ZalmeNo.Internal.Proto.QuadaNia {
 
-  /// <summary>Holder for reflection information generated from quadania_pilot.proto</summary>
-  public static class QuadaniaPilotReflection {
+  /// <summary>Holder for reflection information generated from cubegames_pilot.proto</summary>
+  public static class CubegamesPilotReflection {
 
     #region Descriptor
     private static pbr::FileDescriptor descriptor;
     public static pbr::FileDescriptor Descriptor => descriptor;
-    static QuadaniaPilotReflection() {
+    static CubegamesPilotReflection() {
       
       descriptor = pbr::FileDescriptor.FromGeneratedCode(
           global::System.Convert.FromBase64String(
@@ -134,7 +134,7 @@ namespace ZalmeNo.Internal.Proto.QuadaNia {
             "U1RBVFVTX0VSUk9SEPQDQkQKGWNvbS5TdGVsbGFyQmV0cy5jdWJlZ2FtZXNQ",
             "AaoCJFN0ZWxsYXJCZXRzLkludGVybmFsLlByb3RvLkN1YmVHYW1lc2IGcHJv",
             "dG8z")),
-          new pbr::FileDescriptor[] { QuadaniaEventsReflection.Descriptor, QuadaniaCommonReflection.Descriptor, },
+          new pbr::FileDescriptor[] { CubegamesEventsReflection.Descriptor, CubegamesCommonReflection.Descriptor, },
           new pbr::GeneratedClrTypeInfo(new[] { typeof(PPacketEncryptedType), typeof(PPacketCompressType), typeof(PPilotStatus), typeof(PPilotSkin), typeof(PPilotSkinElement), typeof(PPilotBetStatus), }, null, new pbr::GeneratedClrTypeInfo[] {
             new pbr::GeneratedClrTypeInfo(typeof(PPacket), PPacket.Parser, new[]{ "Encrypted", "Compressed", "Version", "Payload" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(PPilotGameRequest), PPilotGameRequest.Parser, new[]{ "Token", "Trx", "Ping", "Bet", "UnBet", "Take", "Info", "Buy", "Keys", "Logo" }, null, null, null, null),
