@@ -140,10 +140,10 @@ namespace FruitSlots._SRC
 
         private void OnTotalBetCountChanged()
         {
-            int botCount = Model.GetInt(CommonUtils.Field(Index, "TotalBetCount"));
+            int betCount = Model.GetInt(CommonUtils.Field(Index, "TotalBetCount"));
 
-            _tPlay.text = botCount > 0
-               ? $"{Text.Get("app.fruit_slot.buttons.start_bet", botCount)}"
+            _tPlay.text = betCount > 0
+               ? $"{Text.Get("app.fruit_slot.buttons.start_bet", betCount)}"
                : $"{Text.Get("app.fruit_slot.buttons.start")}";
         }
     }

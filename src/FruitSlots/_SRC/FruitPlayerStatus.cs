@@ -45,8 +45,8 @@ namespace FruitSlots._SRC
 
         public void SetPlayerStatus(EFruitPlayerStatus panelType)
         {
-            var newtTypes = _items.FirstOrDefault(t => t.types.Contains(panelType))?.types;
-            if (_currentTypes == newtTypes) return;
+            var newTypes = _items.FirstOrDefault(t => t.types.Contains(panelType))?.types;
+            if (_currentTypes == newTypes) return;
 
             Path = CPath.Create();
             if (_currentTypes != null)
@@ -57,12 +57,12 @@ namespace FruitSlots._SRC
             {
                 OpenPanel(panelType);
             }));
-            if (newtTypes != null)
+            if (newTypes != null)
             {
                 AnimOpen();
             }
 
-            _currentTypes = newtTypes;
+            _currentTypes = newTypes;
         }
 
         private void OpenPanel(EFruitPlayerStatus panelType)

@@ -136,8 +136,8 @@ namespace FruitSlots._SRC
                     Model.EventManager.Invoke("OnSoundManagerLoop", "balance_count");
                 }), 1f, 0, 1, new CPathEasingAction((t) =>
                 {
-                    bool iimBacgorund = Mathf.PingPong(Mathf.Clamp01(t / 1f) * 7f, 1) > 0.5f;
-                    lightImage.sprite = iimBacgorund ? lightsSprites[2] : lightsSprites[3];
+                    bool litBackground = Mathf.PingPong(Mathf.Clamp01(t / 1f) * 7f, 1) > 0.5f;
+                    lightImage.sprite = litBackground ? lightsSprites[2] : lightsSprites[3];
 
                     float scoreT = Mathf.Clamp01((t - 0.5f) / (0.5f));
                     long score = (long)Mathf.Lerp(0, winValue, scoreT);
@@ -160,8 +160,8 @@ namespace FruitSlots._SRC
             EasingPath.EasingLinear(
                 Path, time, 0f, 1, new CPathEasingAction((t) =>
                 {
-                    bool iimBacgorund = Mathf.PingPong(Mathf.Clamp01(t / 1f) * 7f, 1) > 0.5f;
-                    lightImage.sprite = iimBacgorund ? lightsSprites[2] : lightsSprites[3];
+                    bool litBackground = Mathf.PingPong(Mathf.Clamp01(t / 1f) * 7f, 1) > 0.5f;
+                    lightImage.sprite = litBackground ? lightsSprites[2] : lightsSprites[3];
 
                     if (t > starDelay && !_isStarShoot)
                     {

@@ -23,8 +23,8 @@ namespace FruitSlots._SRC.FSM_PlayerFruit {
       _winComplete = false;
       PlayerStatus = EFruitPlayerStatus.Win;
       var win = (long)MyBet.TotalWin;
-      var multiplier = win > (long)(MyBet.TotalBet * 10);
-      Model.EventManager.Invoke(Event("ShowWinMessage"), multiplier, multiplier ? 1.25f : 0.9f);
+      var bigWin = win > (long)(MyBet.TotalBet * 10);
+      Model.EventManager.Invoke(Event("ShowWinMessage"), bigWin, bigWin ? 1.25f : 0.9f);
       Model.Set(Field("BalanceOffset"), -win);
       var places = MyBet.Places.Where(x => x.Win != 0).ToArray();
       if (places.Length > 1) {

@@ -12,7 +12,7 @@ namespace FruitSlots._SRC.Player
     public class FruitPlayerRiskGameNum : AIndexedBinder
     {
         [SerializeField] private TMP_Text _doubleText;
-        private int _doubleWIn;
+        private int _doubleWin;
 
         protected override void Bind()
         {
@@ -31,7 +31,7 @@ namespace FruitSlots._SRC.Player
 
         private void PlayHiloAnim(int value)
         {
-            _doubleWIn = value;
+            _doubleWin = value;
             Model.EventManager.Invoke("OnSoundManagerLoop", "tor_points");
             Path = EasingPath.EasingLinear(CPath.Create(), 1f, 0f, 1f, new CPathEasingAction( (t) =>
             {
@@ -40,14 +40,14 @@ namespace FruitSlots._SRC.Player
             .Action(() =>
             {
                 Model.EventManager.Invoke("OnSoundManagerStop", "tor_points");
-                _doubleText.text = _doubleWIn.ToString();
+                _doubleText.text = _doubleWin.ToString();
             });
         }
 
         private void OnSetValue(int value)
         {
-            _doubleWIn = 0;
-            _doubleText.text = _doubleWIn.ToString();
+            _doubleWin = 0;
+            _doubleText.text = _doubleWin.ToString();
         }
     }
 }

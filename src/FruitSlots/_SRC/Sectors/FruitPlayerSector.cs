@@ -106,7 +106,7 @@ namespace FruitSlots._SRC.Sectors
 
         #endregion
 
-        #region Abstruction
+        #region Abstraction
 
         protected abstract void PlayClick();
         protected abstract void SetInactiveState();

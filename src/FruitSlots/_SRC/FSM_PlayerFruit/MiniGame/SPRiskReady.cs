@@ -111,12 +111,12 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
         private void ChangeBet(float rate)
         {
            
-            var newMtlr = _multi * rate;
-            var newWin = (long) (_startWinBets  * newMtlr);
+            var newMulti = _multi * rate;
+            var newWin = (long) (_startWinBets  * newMulti);
 
             if(newWin < 1 || !CheckAvailableBalance((int) newWin * BetCost, "BalanceReal", "ReadyHilo")) return;
             
-            _multi = newMtlr;
+            _multi = newMulti;
             Win = newWin * BetCost;
             
             Model.Set(this.Field(nameof(BalanceOffset)), -Win);

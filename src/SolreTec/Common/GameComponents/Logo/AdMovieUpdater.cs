@@ -29,7 +29,7 @@ namespace SolreTec.Common.GameComponents.Logo
         private string VideoUrl { get => Model.GetString(nameof(VideoUrl), Cfg.VideoUrl); }
 
         [OnStart]
-        private void StateThis()
+        private void StartThis()
         {
             _videoPathFolder = System.IO.Path.Combine(Application.persistentDataPath, VideoFolder);
             OnVideoUrlChanged();

@@ -22,7 +22,7 @@ namespace SolreTec.Common.GameComponents.Logo
         private string LogoUrl => Model.GetString(nameof(LogoUrl));
 
         [OnStart]
-        void StateThis() { OnLogoUrlChanged(); }
+        void StartThis() { OnLogoUrlChanged(); }
 
         [Bind]
         private void OnLogoUrlChanged()
@@ -46,8 +46,8 @@ namespace SolreTec.Common.GameComponents.Logo
 
             if (request.result == UnityWebRequest.Result.Success)
             {
-                var text = DownloadHandlerTexture.GetContent(request);
-                Sprite sprite = Sprite.Create(text, new Rect(0,0, text.width, text.height), Vector2.zero);
+                var texture = DownloadHandlerTexture.GetContent(request);
+                Sprite sprite = Sprite.Create(texture, new Rect(0,0, texture.width, texture.height), Vector2.zero);
                 observer.OnNext(sprite);
                 observer.OnCompleted();
             }

@@ -419,8 +419,8 @@ namespace SolreTec.Common.Internal.Client
 
         private void LogResponse( PClientResponse res )
         {
-            var staus = res?.Pilot?.State?.Value.ToString() ?? "?";
-            _log.Debug( $"<color=white>[RESPONSE][bytes={res?.CalculateSize()}][kf={staus}]</color>\n{res}" );
+            var stateValue = res?.Pilot?.State?.Value.ToString() ?? "?";
+            _log.Debug( $"<color=white>[RESPONSE][bytes={res?.CalculateSize()}][kf={stateValue}]</color>\n{res}" );
         }
     }
 
