@@ -72,7 +72,7 @@ namespace FruitSlots._SRC
 
             _targetBalance = newBalance;
             var start = _currentBalance;
-            var time = Mathf.Clamp(Mathf.Abs(newBalance - _currentBalance) / (3f), 0, _timeUpdateBalance);
+            var time = Mathf.Clamp(Mathf.Abs(newBalance - _currentBalance) / 3f, 0, _timeUpdateBalance);
 
 
             Path = CPath.Create()
@@ -143,8 +143,8 @@ namespace FruitSlots._SRC
             int betCount = Model.GetInt(CommonUtils.Field(Index, "TotalBetCount"));
 
             _tPlay.text = betCount > 0
-               ? $"{Text.Get("app.fruit_slot.buttons.start_bet", betCount)}"
-               : $"{Text.Get("app.fruit_slot.buttons.start")}";
+               ? Text.Get("app.fruit_slot.buttons.start_bet", betCount)
+               : Text.Get("app.fruit_slot.buttons.start");
         }
     }
 }

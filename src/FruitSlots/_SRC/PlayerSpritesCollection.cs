@@ -17,13 +17,11 @@ namespace FruitSlots._SRC
             if(_items == null || _items.Count == 0)
             {
                 _items = new List<PlayerColorData<Sprite[]>>();
-                var index = 1;
                 foreach (var c in Enum.GetValues(typeof(EPlayerColor)))
                 {
                     if((EPlayerColor)c != EPlayerColor.None)
                     {
                         _items.Add(new PlayerColorData<Sprite[]>((EPlayerColor)c, null));
-                        index++;
                     }                    
                 }
                 _items.Add(new PlayerColorData<Sprite[]>(EPlayerColor.None, null));

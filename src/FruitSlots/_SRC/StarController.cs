@@ -45,15 +45,11 @@ namespace FruitSlots._SRC
 
         public void UpdatePosition(Vector3 startPos, Vector3 controlPoint, Vector3 targetPos, float t)
         {
-            Vector3 pos = Bezier(startPos, controlPoint, targetPos, t);
-
-            transform.position = pos;
+            transform.position = Bezier(startPos, controlPoint, targetPos, t);
         }
         public void UpdatePosition(Vector3 startPos, Vector3 targetPos, float t)
         {
-            Vector3 pos = Bezier(startPos, _controlPoint, targetPos, t);
-
-            transform.position = pos;
+            transform.position = Bezier(startPos, _controlPoint, targetPos, t);
         }
 
         public void SetControlPoint(Vector3 controlPoint)

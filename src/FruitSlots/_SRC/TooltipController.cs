@@ -71,8 +71,8 @@ namespace FruitSlots._SRC
         protected override void Bind()
         {
             base.Bind();
-            Model.EventManager.AddAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.PlayerStatus.ToString())), new Action(OnPlayerStatusChanged));
-            Model.EventManager.AddAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.RiskGameActive.ToString())), new Action(OnRiskGameActive));
+            Model.EventManager.AddAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.PlayerStatus.ToString())), OnPlayerStatusChanged);
+            Model.EventManager.AddAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.RiskGameActive.ToString())), OnRiskGameActive);
 
             Model.EventManager.AddAction<int, int, int, long>(SolreTec.CommonUtils.Event(Index, EFruitPlayerEvents.ShowTooltip.ToString()), ShowTooltip);
 
@@ -84,8 +84,8 @@ namespace FruitSlots._SRC
         protected override void Unbind()
         {
             base.Unbind();
-            Model.EventManager.RemoveAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.PlayerStatus.ToString())), new Action(OnPlayerStatusChanged));
-            Model.EventManager.RemoveAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.RiskGameActive.ToString())), new Action(OnRiskGameActive));
+            Model.EventManager.RemoveAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.PlayerStatus.ToString())), OnPlayerStatusChanged);
+            Model.EventManager.RemoveAction(Constants.OnChanged(SolreTec.CommonUtils.Field(Index, EFruitPlayerFields.RiskGameActive.ToString())), OnRiskGameActive);
             Model.EventManager.RemoveAction<int, int, int, long>(SolreTec.CommonUtils.Event(Index, EFruitPlayerEvents.ShowTooltip.ToString()), ShowTooltip);
         }
 
@@ -136,10 +136,10 @@ namespace FruitSlots._SRC
                     Model.EventManager.Invoke("OnSoundManagerLoop", "balance_count");
                 }), 1f, 0, 1, new CPathEasingAction((t) =>
                 {
-                    bool litBackground = Mathf.PingPong(Mathf.Clamp01(t / 1f) * 7f, 1) > 0.5f;
+                    bool litBackground = Mathf.PingPong(Mathf.Clamp01(t) * 7f, 1) > 0.5f;
                     lightImage.sprite = litBackground ? lightsSprites[2] : lightsSprites[3];
 
-                    float scoreT = Mathf.Clamp01((t - 0.5f) / (0.5f));
+                    float scoreT = Mathf.Clamp01((t - 0.5f) / 0.5f);
                     long score = (long)Mathf.Lerp(0, winValue, scoreT);
                     formulaText.text = $"{s} {SolreTec.GameUtils.FormatValue(score)}";
                 }))
@@ -160,7 +160,7 @@ namespace FruitSlots._SRC
             EasingPath.EasingLinear(
                 Path, time, 0f, 1, new CPathEasingAction((t) =>
                 {
-                    bool litBackground = Mathf.PingPong(Mathf.Clamp01(t / 1f) * 7f, 1) > 0.5f;
+                    bool litBackground = Mathf.PingPong(Mathf.Clamp01(t) * 7f, 1) > 0.5f;
                     lightImage.sprite = litBackground ? lightsSprites[2] : lightsSprites[3];
 
                     if (t > starDelay && !_isStarShoot)

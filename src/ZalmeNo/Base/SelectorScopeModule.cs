@@ -28,7 +28,7 @@ namespace ZalmeNo.Base
                         return _scope.Fsm;
                     }
                     
-                    Log.Error($"ScopeFSM is null in object " + TransformCached.gameObject.name);
+                    Log.Error("ScopeFSM is null in object " + TransformCached.gameObject.name);
                     return Settings.Fsm;
                 }
             }
@@ -51,7 +51,7 @@ namespace ZalmeNo.Base
                         return _scope.Model;
                     }
 
-                    Log.Error($"ScopeModel is null in object " + TransformCached.gameObject.name);
+                    Log.Error("ScopeModel is null in object " + TransformCached.gameObject.name);
                     return Settings.Model;
                 }
             }

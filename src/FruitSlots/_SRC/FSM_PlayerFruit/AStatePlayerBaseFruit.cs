@@ -78,7 +78,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
             get {
                 var state = CurrentState;
                 return state != null && state.Bets.Count > 0
-                    ? state.Bets.FirstOrDefault(bet => (Int64)bet.PlaceId == PlayerIndex)
+                    ? state.Bets.FirstOrDefault(bet => bet.PlaceId == PlayerIndex)
                     : null;
             }
         }

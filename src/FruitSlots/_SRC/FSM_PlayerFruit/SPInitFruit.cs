@@ -14,7 +14,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
         [One(2)]
         void Init() {
             if (ZalmeNo.Settings.Model.GetBool("LastStateActivated")) {
-                var bet = State.Bets.FirstOrDefault(b => (Int64)b.PlaceId == PlayerIndex);
+                var bet = State.Bets.FirstOrDefault(b => b.PlaceId == PlayerIndex);
                 if (bet != null) {
                     PlayerBets = bet.Places.ToDictionary(bet => GetFruitTypeFromSector(bet.Symbol + 1),
                         bet => (Int32)bet.BetCount);

@@ -103,9 +103,9 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
 
         [Loop(0.5f, 0.4f)]
         private void CheckStateBets() {
-            if (CurrentState.Bets.Any(bet => (Int64)bet.PlaceId == PlayerIndex)) {
+            if (CurrentState.Bets.Any(bet => bet.PlaceId == PlayerIndex)) {
                 Log.Warn(
-                    $"Find bet in State [{PlayerIndex}]] Bet={CurrentState.Bets.First(bet => (Int64)bet.PlaceId == PlayerIndex)}, StateId={State.Id}, NextStateId={NextState.Id}, IsPlayInCurrentState={IsPlayInCurrentState} GameStatusLocal={GameStatus}");
+                    $"Find bet in State [{PlayerIndex}]] Bet={CurrentState.Bets.First(bet => bet.PlaceId == PlayerIndex)}, StateId={State.Id}, NextStateId={NextState.Id}, IsPlayInCurrentState={IsPlayInCurrentState} GameStatusLocal={GameStatus}");
                 switch (GameStatus) {
                     case EFruitGameStatus.PlayStart:
                         //do nothing when real game anim is started
@@ -194,7 +194,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
             }
 
             Model.EventManager.Invoke("OnSoundManagerPlay", "btn_any");
-            if (!CheckAvailableBalance((Int32)GetTotalBet(0))) {
+            if (!CheckAvailableBalance(GetTotalBet(0))) {
                 LastSelectSectorCache = SelectSector;
                 GoToBalanceError();
                 return;
@@ -213,7 +213,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit
             }
 
             Model.EventManager.Invoke("OnSoundManagerPlay", "btn_any");
-            if (add > 0 && !CheckAvailableBalance((Int32)GetTotalBet(add))) {
+            if (add > 0 && !CheckAvailableBalance(GetTotalBet(add))) {
                 ResetLongPresses();
                 LastSelectSectorCache = SelectSector;
                 GoToBalanceError();

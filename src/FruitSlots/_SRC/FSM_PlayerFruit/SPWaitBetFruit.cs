@@ -84,10 +84,10 @@ namespace FruitSlots._SRC.FSM_PlayerFruit {
 
             Log.Info($"<color=green>Place bet</color> [{PlayerIndex}]] BetRequestStateId={request.PlaceBet.StateId}, StateId={State.Id}, NextStateId={NextState.Id}, Total={places.Sum(p => p.BetCount)}");
 
-            if (State.Bets.Any(b => (uint) b.PlaceId == PlayerIndex)) {
+            if (State.Bets.Any(b => b.PlaceId == PlayerIndex)) {
               Model.EventManager.Invoke("OnStateActivated", State.Id);
               Parent.Change(GameStatus == EFruitGameStatus.Bet ? "WaitGameOrCancel" : "Play");
-            } else if (NextState.Bets.Any(b => (uint) b.PlaceId == PlayerIndex)) {
+            } else if (NextState.Bets.Any(b => b.PlaceId == PlayerIndex)) {
               Model.EventManager.Invoke("OnStateActivated", NextState.Id);
               Parent.Change(GameStatus == EFruitGameStatus.Bet ? "WaitGameOrCancel" : "WaitNextRound");
             } else {

@@ -37,7 +37,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit {
     [One(1.0f)]
     private void ShowWin() {
       Win = (long)MyBet.TotalWin;
-      var myBet = State.Bets.FirstOrDefault(b => (uint) b.PlaceId == PlayerIndex);
+      var myBet = State.Bets.FirstOrDefault(b => b.PlaceId == PlayerIndex);
       if (myBet != null) {
         ActiveSectors = myBet.Places.Where(bet => bet.Win != 0).Select(bet => bet.Symbol + 1).ToList();
         Model.EventManager.Invoke(Event("OnPlayWinSector"), ActiveSectors);

@@ -117,7 +117,7 @@ namespace ZalmeNo.Games.Common
                 .OrderBy(bot => bot.Win == 0)
                 .ThenBy(bot => bot.WinAt)
                 .ThenBy(bot => bot.CreatedAt)
-                .ToList();;
+                .ToList();
         }
 
         public static void ApplyInfo(DynamicModel model, PPilotInfo info)

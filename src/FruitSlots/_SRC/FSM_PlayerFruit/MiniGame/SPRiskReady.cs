@@ -45,7 +45,7 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
                 bannedSectors.Add((int) ERiskButtonType.Double);
             }
             SelectableSectors = AStatePlayerBaseFruit.RiskSectors;
-            ActiveSectors = AStatePlayerBaseFruit.RiskSectors.Except(bannedSectors).ToArray().ToList(); 
+            ActiveSectors = AStatePlayerBaseFruit.RiskSectors.Except(bannedSectors).ToList(); 
             if(!bannedSectors.Contains(this.SelectSector)) SetActiveToSelected(SelectSector);
         }
 
@@ -95,11 +95,11 @@ namespace FruitSlots._SRC.FSM_PlayerFruit.MiniGame
                     ChangeBet(2);
                     break;
                 case (int) ERiskButtonType.Red:
-                    ActiveSectors = new() { 113 };
+                    ActiveSectors = new() { (int) ERiskButtonType.Red };
                     Ready(true);
                     break;
                 case (int) ERiskButtonType.Black:
-                    ActiveSectors = new() { 114 };
+                    ActiveSectors = new() { (int) ERiskButtonType.Black };
                     Ready(false);
                     break;
                 case (int) ERiskButtonType.BackToCurrentWin:

@@ -174,8 +174,7 @@ namespace SolreTec.Common.GameComponents.GameEvent.Popup
         private Vector3 GetScaleFactor()
         {
             var playerCount = Mathf.Min(Model.GetInt("PlayersCount", 5), Model.GetInt("MaxPlayerCount", 8));
-            var scaleFactor = Vector3.one * Mathf.Lerp(_scaleMinimum, 1, Mathf.InverseLerp(8, 5, playerCount));
-            return scaleFactor;
+            return Vector3.one * Mathf.Lerp(_scaleMinimum, 1, Mathf.InverseLerp(8, 5, playerCount));
         }
 
         private class PopupMessage
